@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// A uLink behaviour with no members of its own.
+/// </summary>
+public class LightHandler2 : uLink.MonoBehaviour {
+}
