@@ -46,10 +46,10 @@ public class ChatGUI : uLink.MonoBehaviour
 	
 	private void Awake()
 	{
-		// A second instance destroys its own GameObject, but Instance is still overwritten just
-		// below.
+		// A second instance destroys its own GameObject and leaves Instance as it is.
 		if (Instance != null && Instance != this) {
 			Destroy(gameObject);
+			return;
 		}
 		Instance = this;
 		DontDestroyOnLoad(this);

@@ -85,9 +85,8 @@ public class CycleGameObjectsUnity : MonoBehaviour
 		}
 		else
 		{
-			// curGroupIdx takes the start of the search, which differs from the shown group when
-			// empty groups were skipped.
-			curGroupIdx = nextGroupIdx;
+			// curGroupIdx takes the shown group, so it gets OnDeactivateGameObject next time.
+			curGroupIdx = showGo;
 			nextGroupIdx = showGo + 1;
 			if (nextGroupIdx >= groups.Length)
 			{

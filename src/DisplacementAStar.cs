@@ -188,7 +188,7 @@ public class DisplacementAStar : MonoBehaviour
 		
 		//Array to return
 		Transform[] arrayPathList = new Transform[pathList.Count+1];
-		pathList.Values.CopyTo(arrayPathList,0);
+		for(int i = 0; i < pathList.Count; i++) arrayPathList[i] = (Transform)pathList[i];
 		arrayPathList[pathList.Count] = startNode.transform;
 		
 		audioSourceDistance = 0;

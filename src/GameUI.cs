@@ -243,7 +243,7 @@ public partial class GameUI : MonoBehaviour
 			// prompt has started fading in.
 			if(Input.GetKeyDown(KeyCode.Escape) || pressSpaceBarAlpha > .0f && (Input.GetKeyDown(KeyCode.Space) || Input.GetMouseButtonDown(0)))
 			{
-				ChangeMenuState(MenuState.Missions);
+				ChangeMenuState(MenuState.Login);
 			}
 
 			// Per-frame step that fades the prompt out over pressSpaceBarFadeDuration seconds;
@@ -1013,7 +1013,7 @@ public partial class GameUI : MonoBehaviour
 			
 			// Keeps the stored index within the list, since Screen.resolutions can change size
 			// between visits.
-			guiIdxScreenRes = Mathf.Clamp(guiIdxScreenRes, 0, newScreenResolutions.Length);
+			guiIdxScreenRes = Mathf.Clamp(guiIdxScreenRes, 0, newScreenResolutions.Length - 1);
 			Resolution resolution = newScreenResolutions[guiIdxScreenRes];
 			
 			String resString = resolution.width.ToString() + " x " + resolution.height.ToString();

@@ -203,7 +203,7 @@
 			
 			// The array contains all path nodes plus the start and the end
 			Transform[] path = new Transform[pathList.Count + 1];
-			pathList.Values.CopyTo(path, 0);
+			for (int i = 0; i < pathList.Count; i++) path[i] = (Transform)pathList[i];
 			path[pathList.Count] = startNode.GetComponent<Transform>();
 			
 			// The parents of all checked nodes is reset, since we don't need it anymore.

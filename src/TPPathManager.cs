@@ -237,9 +237,8 @@ public class TPPathManager : MonoBehaviour
 		
 		//Array to return
 		Transform[] arrayPathList = new Transform[pathList.Count+1];
-		// Keys are the step numbers 0, 1, 2 and so on; the order of Hashtable.Values is not
-		// guaranteed to follow them.
-		pathList.Values.CopyTo(arrayPathList,0);
+		// Keys are the step numbers 0, 1, 2 and so on; the array is filled by key.
+		for(int i = 0; i < pathList.Count; i++) arrayPathList[i] = (Transform)pathList[i];
 		// startNode always goes last, so the array has at least one entry, and only that one when
 		// endNode was not reached.
 		arrayPathList[pathList.Count] = startNode.transform;

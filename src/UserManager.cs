@@ -126,10 +126,6 @@ public static class UserManager {
 
   public static bool IsValidPlayerName(string name) {
     int length = name.Length;
-    // Any name of two or more characters passes, so only names shorter than 2 characters are
-    // rejected.
-    if (length >= 2)
-      return true;
     return length >= 3 && length <= 15;
   }
 

@@ -18,6 +18,12 @@ namespace GameLobby
 		/// </summary>
 		static bool isLoggingIn = false;
 		
+		/// <summary>
+		/// The lobby's address, set by the scene.
+		/// </summary>
+		public static string lobbyHost = "192.168.135.168";
+		public static int lobbyPort = 23000;
+
 		private static LobbyClient instance = null;
 		public static LobbyClient Instance 
 		{
@@ -85,8 +91,8 @@ namespace GameLobby
 					uLobby.Lobby.OnConnected += HandleLobbyOnConnected;
 					uLobby.AccountManager.OnAccountLoggedIn += HandleAccountManagerOnAccountLoggedIn;
 					uLobby.AccountManager.OnAccountLoggedOut += HandleAccountManagerOnAccountLoggedOut;
-					// Connect to Master Server on Port 23000, using default Lobby Secret Key
-					var error = uLobby.Lobby.ConnectAsClient("192.168.135.168", 23000);
+					// Connect to the lobby at its set address, using default Lobby Secret Key
+					var error = uLobby.Lobby.ConnectAsClient(lobbyHost, lobbyPort);
 					if (error == uLobby.LobbyConnectionError.NoError) {
 							return true;
 					} else {
