@@ -8,6 +8,7 @@ using NetworkConnectionError = uLink.NetworkConnectionError;
 using NetworkDisconnection = uLink.NetworkDisconnection;
 using HostData = uLink.HostData;
 using MasterServer = uLink.MasterServer;
+using MonoBehaviour = UnityEngine.MonoBehaviour;
 
 public partial class GameUI : MonoBehaviour
 {

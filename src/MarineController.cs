@@ -366,6 +366,13 @@ public class MarineController : uLink.MonoBehaviour
 		}
 	}
 
+	public void AuthAddKill()
+	{
+		if (GameManager.IsAuthoritative) {
+			SetKills(kills + 1);
+		}
+	}
+
 	// Updates and GUI
 
 	void Update() 
