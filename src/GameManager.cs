@@ -233,12 +233,17 @@ public class GameManager : uLink.MonoBehaviour
 	public static void ExitGame()
 	{
 		if (Instance != null && (Instance.state == GameState.LoadingGame || Instance.state == GameState.RunningGame)) {
-			Instance.ExitToMainMenu();
+			Instance.StartCoroutine(Instance.ExitToMainMenu());
 		}
 	}
 
-	void ExitToMainMenu()
+	IEnumerator ExitToMainMenu()
 	{
+		// A frame later, so the menu the caller turns to gives way to the loading message.
+		yield return null;
+		if (state != GameState.LoadingGame && state != GameState.RunningGame) {
+			yield break;
+		}
 		ChangeState(GameState.ExitingGame);
 		presentationMode = false;
 		// The controllers outlive level loads; the game they belong to ends here.

@@ -32,13 +32,15 @@ namespace StandIns
 			UnityEngine.Host.Output("[" + who + "] " + line);
 		}
 
-		/// <summary>Stops every running server stand-in and resets uLink's client side (tests call it between cases).</summary>
+		/// <summary>Stops every running server stand-in and resets the uLink and uLobby clients and the store (tests call it between cases).</summary>
 		public static void StopAll()
 		{
 			foreach (StandIn server in running.ToArray())
 				server.Stop();
 			running.Clear();
 			uLink.Network.HostReset();
+			uLobby.Lobby.HostReset();
+			GameDatabaseStandIn.Clear();
 		}
 	}
 }

@@ -46,6 +46,7 @@ namespace UnityEngine
 				foreach (MonoBehaviour mb in Engine.Behaviours)
 					if (!mb.m_Destroyed && mb.m_On && mb.m_Started && Engine.Declares(mb, "OnGUI")) gui.Add(mb);
 				GUI.HostRunPasses(gui);
+				AudioSource.HostMix();
 
 				Engine.RunDestroys();
 			} finally {

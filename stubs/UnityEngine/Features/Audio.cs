@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): audio (AudioSource, AudioListener, AudioClip, the low- and
-// high-pass filters). Nothing sounds: each Play prints a line through Host.Output, and a source
+// high-pass filters). Nothing sounds: each Play prints a line through Host.Output at the end of the frame, and a source
 // plays until its clip's length has passed.
+using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine
@@ -54,24 +55,39 @@ namespace UnityEngine
 			}
 		}
 
-		// Prints "[Audio] play CLIP at (x, y, z) volume V pan P[ lowpass F][ highpass F]".
+		// At the frame's end it prints "[Audio] play CLIP at (x, y, z) volume V pan P[ lowpass F][ highpass F]".
 		public void Play()
 		{
 			if (clip == null)
 				return;
 			playing = true;
 			startTime = Time.time;
+			if (!played.Contains(this))
+				played.Add(this);
+		}
+
+		internal static readonly List<AudioSource> played = new List<AudioSource>();
+
+		// The stand-in's own: the sources played this frame print their line once the frame's scripts have run,
+		// as Unity's audio takes a source's place and settings after the scripts that set them.
+		internal static void HostMix()
+		{
 			CultureInfo inv = CultureInfo.InvariantCulture;
-			Vector3 p = transform.position;
-			string line = string.Format(inv, "[Audio] play {0} at ({1:F1}, {2:F1}, {3:F1}) volume {4:F2} pan {5:F2}",
-				clip.name, p.x, p.y, p.z, volume, panLevel);
-			AudioLowPassFilter low = GetComponent<AudioLowPassFilter>();
-			if (low != null && low.enabled)
-				line += " lowpass " + low.cutoffFrequency.ToString("F0", inv);
-			AudioHighPassFilter high = GetComponent<AudioHighPassFilter>();
-			if (high != null && high.enabled)
-				line += " highpass " + high.cutoffFrequency.ToString("F0", inv);
-			Host.Output(line);
+			foreach (AudioSource source in played.ToArray()) {
+				if (source == null)
+					continue;
+				Vector3 p = source.transform.position;
+				string line = string.Format(inv, "[Audio] play {0} at ({1:F1}, {2:F1}, {3:F1}) volume {4:F2} pan {5:F2}",
+					source.clip.name, p.x, p.y, p.z, source.volume, source.panLevel);
+				AudioLowPassFilter low = source.GetComponent<AudioLowPassFilter>();
+				if (low != null && low.enabled)
+					line += " lowpass " + low.cutoffFrequency.ToString("F0", inv);
+				AudioHighPassFilter high = source.GetComponent<AudioHighPassFilter>();
+				if (high != null && high.enabled)
+					line += " highpass " + high.cutoffFrequency.ToString("F0", inv);
+				Host.Output(line);
+			}
+			played.Clear();
 		}
 
 		public void Stop()

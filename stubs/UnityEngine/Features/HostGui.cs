@@ -35,6 +35,7 @@ namespace UnityEngine
 			Screen.HostReset();
 			QualitySettings.HostReset();
 			AudioListener.volume = 1f;
+			AudioSource.played.Clear();
 		}
 
 		// The controls of the last recording pass, one line each: kind, "text", style, state, "disabled".
