@@ -29,9 +29,7 @@ namespace Example
 
 		public static AnimationClip Animation(string name)
 		{
-			AnimationClip clip = new AnimationClip();
-			clip.name = name;
-			return clip;
+			return new AnimationClip(name, 1f);
 		}
 
 		public static Material Material(string name)

@@ -85,7 +85,6 @@ namespace UnityEngine
 			Time.HostReset();
 			Input.HostReset();
 			Random.HostReset();
-			Application.s_LoadedLevel = 0;
 			Application.s_LoadedLevelName = "";
 			Physics.HostReset();
 			ResetFeatures();
@@ -121,7 +120,6 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.Objects.ToArray())
 				if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null && !go.m_PrefabRoot && !go.m_DontDestroyOnLoad)
 					Engine.DestroyNow(go);
-			Application.s_LoadedLevel = index;
 			Application.s_LoadedLevelName = s_Levels[index].Key;
 			Time.s_LevelLoadTime = Time.s_Time;
 			Engine.Building++;

@@ -92,9 +92,5 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
-		public static void DeleteAll() { Values.Clear(); Write(); }
-		public static void Save() { if (Values != null) Write(); }
 	}
 }

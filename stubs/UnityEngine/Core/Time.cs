@@ -16,17 +16,14 @@ namespace UnityEngine
 		public static float time { get { return (float)s_Time; } }
 		public static float deltaTime { get { return s_DeltaTime; } }
 		public static float timeSinceLevelLoad { get { return (float)(s_Time - s_LevelLoadTime); } }
-		public static float realtimeSinceStartup { get { return (float)s_Time; } }
 		public static int frameCount { get { return s_FrameCount; } }
 	}
 
 	public sealed class Application
 	{
-		internal static int s_LoadedLevel;
 		internal static string s_LoadedLevelName = "";
 
 		public static bool isEditor { get { return false; } }
-		public static int loadedLevel { get { return s_LoadedLevel; } }
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
 
 		public static void LoadLevel(int index) { Host.LoadLevel(index); }

@@ -15,8 +15,6 @@ namespace UnityEngine
 
 		public float length { get { return clipLength; } }
 
-		public AnimationClip() { }
-
 		// The stand-in's own: a placeholder clip with a name and a length in seconds.
 		public AnimationClip(string name, float length)
 		{

@@ -20,11 +20,6 @@ namespace UnityEngine
 			this.name = name;
 			clipLength = length;
 		}
-
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool _3D, bool stream)
-		{
-			return new AudioClip(name, frequency > 0 ? (float)lengthSamples / frequency : 0f);
-		}
 	}
 
 	public sealed class AudioListener : Behaviour
