@@ -251,7 +251,8 @@ namespace UnityEngine
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend, float imageAspect)
 		{
-			DoLabel("Texture", new GUIContent(image), null);
+			// The drawn size shows, as the image is drawn at the size the caller asks.
+			Record("Texture", new GUIContent(image).HostLabel, null, " " + position.width + "x" + position.height);
 		}
 
 		public static void SetNextControlName(string name)
