@@ -18,6 +18,7 @@ namespace uLink
 		static int targetPort;
 		static string[] login;
 		static NetworkDisconnection? ending; // the disconnection to report on the next frame
+		static int connectFrames; // frames until the outcome of Connect arrives (a round trip)
 		static readonly Queue<byte[]> inbox = new Queue<byte[]>();
 		static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
@@ -60,6 +61,7 @@ namespace uLink
 			target = Wire.Key(host, remotePort);
 			login = Array.ConvertAll(loginData ?? new object[0], LoginText);
 			state = NetworkStatus.Connecting;
+			connectFrames = 5;
 			inbox.Clear();
 			EnsurePump();
 			return NetworkConnectionError.NoError;
@@ -163,7 +165,7 @@ namespace uLink
 			}
 			MasterServer.Pump();
 
-			if (state == NetworkStatus.Connecting)
+			if (state == NetworkStatus.Connecting && --connectFrames <= 0)
 				FinishConnect();
 			if (state == NetworkStatus.Disconnecting && ending.HasValue) {
 				NetworkDisconnection mode = ending.Value;
