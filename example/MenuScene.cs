@@ -17,14 +17,12 @@ namespace Example
 		static GameManager gameManagerPrefab;
 		static ImpactEffectManager impactEffectManagerPrefab;
 
-		/// <summary>Builds the scene and loads MainMenu. firstHost ("deathmatch", "team" or "offline") is
-		/// the listed host with the lowest ping, so that it is the first one the server list shows (and the
-		/// one `click Join` joins); by default "deathmatch".</summary>
-		public static void Build(string firstHost = null)
+		/// <summary>Builds the scene and loads MainMenu.</summary>
+		public static void Build()
 		{
 			MakeSkins();
 			MakePrefabs();
-			StartServers(firstHost ?? "deathmatch");
+			StartServers();
 			Host.RegisterLevel(MainMenu, BuildMainMenu);
 			Host.RegisterLevel(Playground, BuildPlayground);
 			Host.RegisterLevel(Deathmatch, () => BuildMultiplayerLevel(false));
@@ -32,16 +30,16 @@ namespace Example
 			Application.LoadLevel(MainMenu);
 		}
 
-		static void StartServers(string firstHost)
+		static void StartServers()
 		{
 			uLink.MasterServer.ipAddress = Scenes.LocalHost;
 			uLink.MasterServer.port = MasterPort;
 			MasterServerStandIn master = MasterServerStandIn.Start(Scenes.LocalHost, MasterPort);
 			Scenes.StartGameServer(DeathmatchPort, Deathmatch, false);
 			Scenes.StartGameServer(TeamDeathmatchPort, TeamDeathmatch, true);
-			master.RegisterHost("Deathmatch", "Example Deathmatch", Deathmatch, 0, 16, Scenes.LocalHost, DeathmatchPort, firstHost == "deathmatch" ? 20 : 45);
-			master.RegisterHost("Deathmatch", "Example Team Deathmatch", TeamDeathmatch, 0, 16, Scenes.LocalHost, TeamDeathmatchPort, firstHost == "team" ? 20 : 60);
-			master.RegisterHost("Deathmatch", "Offline Server", Deathmatch, 0, 8, Scenes.LocalHost, OfflinePort, firstHost == "offline" ? 20 : 90);
+			master.RegisterHost("Deathmatch", "Example Deathmatch", Deathmatch, 0, 16, Scenes.LocalHost, DeathmatchPort, 20);
+			master.RegisterHost("Deathmatch", "Example Team Deathmatch", TeamDeathmatch, 0, 16, Scenes.LocalHost, TeamDeathmatchPort, 60);
+			master.RegisterHost("Deathmatch", "Offline Server", Deathmatch, 0, 8, Scenes.LocalHost, OfflinePort, 90);
 		}
 
 		// ---- art ----

@@ -11,7 +11,7 @@ namespace Example
 	public static class Program
 	{
 		public const string Usage =
-			"commands: key K | hold K | release K | mouse DX DY | click TEXT | type TEXT | slider N VALUE |\n" +
+			"commands: key K | hold K | release K | mouse DX DY | click TEXT [#N] | type TEXT | slider N VALUE |\n" +
 			"          wait SECONDS | gui | show NAME | move NAME X Y Z | drop [game|lobby] | quit\n" +
 			"key/click/type/slider run 2 frames (the press and the frame after), hold/release/mouse/move/drop 1 frame.";
 
@@ -57,7 +57,7 @@ namespace Example
 				case "hold": Host.HoldKey(Key(rest)); Frames(1); break;
 				case "release": Host.ReleaseKey(Key(rest)); Frames(1); break;
 				case "mouse": Args(a, 2); Host.SetMouse(Num(a[0]), Num(a[1])); Frames(1); break;
-				case "click": Host.Click(rest); Frames(2); break;
+				case "click": Click(rest); Frames(2); break;
 				case "type": Host.Type(rest); Frames(2); break;
 				case "slider": Args(a, 2); Host.SetSlider((int)Num(a[0]), Num(a[1])); Frames(2); break;
 				case "wait": Host.Wait(Num(rest)); break;
@@ -76,6 +76,17 @@ namespace Example
 				Console.WriteLine("error: " + e);
 			}
 			return !Host.QuitRequested;
+		}
+
+		// "click TEXT #N" clicks the N-th control with that text.
+		static void Click(string rest)
+		{
+			int mark = rest.LastIndexOf(" #");
+			int n;
+			if (mark > 0 && int.TryParse(rest.Substring(mark + 2), out n))
+				Host.Click(rest.Substring(0, mark), n);
+			else
+				Host.Click(rest);
 		}
 
 		static void Frames(int n)

@@ -19,16 +19,15 @@ namespace Example
 		static readonly List<GameServerStandIn> gameServers = new List<GameServerStandIn>();
 		static LobbyServerStandIn lobbyServer;
 
-		/// <summary>Builds a scene and loads its first level. option: for "menu", the listed host given the
-		/// lowest ping (MenuScene.Build); for "lobby", "silent" makes the lobby server leave logins unanswered
-		/// (LobbyScene.Build); ignored by the others.</summary>
+		/// <summary>Builds a scene and loads its first level. option: for "lobby", "silent" makes the lobby
+		/// server leave logins unanswered (LobbyScene.Build); ignored by the others.</summary>
 		public static void Build(string scene, string option = null)
 		{
 			gameServers.Clear();
 			lobbyServer = null;
 			prefabRoots.Clear();
 			switch (scene) {
-			case "menu": MenuScene.Build(option); break;
+			case "menu": MenuScene.Build(); break;
 			case "lobby": LobbyScene.Build(option == "silent"); break;
 			case "sound-k": SoundScenes.BuildK(); break;
 			case "sound-tp": SoundScenes.BuildTP(); break;

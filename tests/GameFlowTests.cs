@@ -23,11 +23,11 @@ namespace Tests
 			s.Do("click Playground", "wait 0.1");
 		}
 
-		/// <summary>Joins the first listed host; returns the player's name.</summary>
-		public static string Join(Session s)
+		/// <summary>Joins the n-th listed host; returns the player's name.</summary>
+		public static string Join(Session s, int n = 1)
 		{
 			ToMissions(s);
-			s.Do("click Multiplayer", "wait 0.1", "click Join", "wait 1");
+			s.Do("click Multiplayer", "wait 0.1", "click Join #" + n, "wait 1");
 			return UserManager.PlayerName;
 		}
 
@@ -69,9 +69,9 @@ namespace Tests
 				Assert.False(s.Shows("MenuBox"));
 			}
 			// Harmless mistake: the listed host whose server is not running.
-			using (var s = new Session("menu", "offline")) {
+			using (var s = new Session("menu")) {
 				Flow.ToMissions(s);
-				s.Do("click Multiplayer", "wait 0.1", "click Join", "wait 0.2");
+				s.Do("click Multiplayer", "wait 0.1", "click Join #3", "wait 0.2");
 				Assert.True(s.Shows("Label \"Error: Connection failed\""));
 				s.Do("click OK");
 				Assert.True(s.Shows("\"Offline Server\" style ServersInfoLabel"));
@@ -110,8 +110,8 @@ namespace Tests
 		[Fact]
 		public void TeamModeSwitchTeamFinalScoresAndExitWithoutABox()
 		{
-			using (var s = new Session("menu", "team")) {
-				string me = "\"" + Flow.Join(s) + "\"";
+			using (var s = new Session("menu")) {
+				string me = "\"" + Flow.Join(s, 2) + "\"";
 				Assert.True(s.Shows("Press [X] to switch team"));
 				Assert.True(Flow.Index(s, "\"Delta\"") < Flow.Index(s, me) && Flow.Index(s, me) < Flow.Index(s, "\"Gamma\""));
 				s.Do("key X");

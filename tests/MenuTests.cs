@@ -141,6 +141,10 @@ namespace Tests
 					Assert.False(Screen.fullScreen);
 					Assert.Equal(1280, Screen.width);
 
+					s.Do("click < #2");
+					Assert.Equal("Simple", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+					Assert.True(s.Shows("Label \"Simple\""));
+
 					Assert.False(s.Shows("FPSCounter"));
 					s.Do("click Show FPS");
 					Assert.True(s.Shows("style FPSCounter"));

@@ -41,6 +41,7 @@ namespace UnityEngine
 		static int fieldIndex, sliderIndex, typeTarget, focusedField = -1;
 		static string nextControlName, focusedControl;
 		internal static string pendingClick, pendingType;
+		internal static int pendingClickSkip;
 		internal static Dictionary<int, float> pendingSliders = new Dictionary<int, float>();
 		static readonly Dictionary<Type, MethodInfo> onGuiMethods = new Dictionary<Type, MethodInfo>();
 
@@ -167,7 +168,7 @@ namespace UnityEngine
 
 		static bool TakeClick(string text)
 		{
-			if (!recording || !enabled || pendingClick == null || pendingClick != text)
+			if (!recording || !enabled || pendingClick == null || pendingClick != text || pendingClickSkip-- > 0)
 				return false;
 			pendingClick = null;
 			return true;

@@ -6,13 +6,14 @@ namespace UnityEngine
 {
 	public static partial class Host
 	{
-		// The next recording pass returns true for the first enabled button, toggle (flips) or
+		// The next recording pass returns true for the n-th (from 1) enabled button, toggle (flips) or
 		// toolbar entry (selects) with that text (else image name, else tooltip); a text or password
 		// field clicked by its shown text (a password field shows its mask) or by its kind
 		// ("TextField", "PasswordField") takes the keyboard focus.
-		public static void Click(string text)
+		public static void Click(string text, int n = 1)
 		{
 			GUI.pendingClick = text;
+			GUI.pendingClickSkip = n - 1;
 		}
 
 		// The next recording pass's focused text or password field (clicked, or GUI.FocusControl),
