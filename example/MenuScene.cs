@@ -162,6 +162,7 @@ namespace Example
 			handler.hitColliders = new Collider[] { hitBox.GetComponent<Collider>() };
 			handler.lightColors = new[] { Color.white };
 			handler.currentLightState = LightHandler.LightState.On;
+			handler.hitPoints = 5; // a first hit (1 or 2 points) leaves 60 % or more: Impact
 			handler.onLSD.sounds.sounds = new[] { Placeholders.Clip("LampHum", 4) };
 			LampState(handler.impactLSD, "LampImpact", false);
 			LampState(handler.damagedLSD, "LampDamaged", true);

@@ -150,6 +150,7 @@ public class WeaponSMG : uLink.MonoBehaviour
             collider.enabled = false;
         // 0.085 s per shot is about 706 rounds per minute.
         this.fireDuration = 0.085f;
+        this.fireAccumulator = this.fireDuration;
         this.ammo = this.magazineSize;
     }
 
