@@ -98,22 +98,6 @@ namespace StandIns
 			return bot.id;
 		}
 
-		/// <summary>A bot leaves (RPC_ClientPlayerLeft, its controller destroyed); the client is kicked (Disconnected).</summary>
-		public void RemovePlayer(NetworkPlayer id)
-		{
-			Player p = players.Find(x => x.id == id);
-			if (p == null)
-				return;
-			Log(Who, "removing " + p.name);
-			if (p == client) {
-				Network.Dropped(this, NetworkDisconnection.Disconnected);
-			} else {
-				Send(Wire.RpcMessage(GameManagerView, "RPC_ClientPlayerLeft", new object[] { p.id }));
-				Send(Wire.DestroyMessage(p.view));
-			}
-			Forget(p);
-		}
-
 		/// <summary>A network instantiation of a registered prefab (owned by owner), sent to the client now and to a later one.</summary>
 		public NetworkViewID Instantiate(string prefab, NetworkPlayer owner, Vector3 position, Quaternion rotation, params object[] initialData)
 		{

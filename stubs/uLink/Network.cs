@@ -250,10 +250,6 @@ namespace uLink
 				NetworkView view = NetworkView.Find(new NetworkViewID(id));
 				if (view != null)
 					view.Deserialize(data, new NetworkMessageInfo(NetworkPlayer.server, timestamp, view));
-			} else if (kind == Wire.Destroy) {
-				NetworkView view = NetworkView.Find(new NetworkViewID(s.Read<int>()));
-				if (view != null)
-					UnityEngine.Object.Destroy(view.gameObject);
 			}
 		}
 	}

@@ -30,7 +30,7 @@ namespace uLink
 	internal static class Wire
 	{
 		// Server-to-client message kinds (first byte).
-		internal const byte Instantiate = 1, Rpc = 2, State = 3, Destroy = 4;
+		internal const byte Instantiate = 1, Rpc = 2, State = 3;
 
 		static readonly Dictionary<string, object> listeners = new Dictionary<string, object>();
 
@@ -104,14 +104,6 @@ namespace uLink
 			s.Write<int>(viewID);
 			s.Write<double>(Now);
 			s.Write<byte[]>(BitStream.Encode(values));
-			return s.GetDataByteArray();
-		}
-
-		internal static byte[] DestroyMessage(int viewID)
-		{
-			BitStream s = new BitStream();
-			s.Write<byte>(Destroy);
-			s.Write<int>(viewID);
 			return s.GetDataByteArray();
 		}
 
