@@ -19,11 +19,11 @@ namespace Tests
 		public readonly List<string> Lines = new List<string>();
 		public readonly string PrefsFile;
 
-		public Session(string scene, string option = null, string prefsFile = null)
+		public Session(string scene, string option = null)
 		{
 			StandIns.StandIn.StopAll();
 			Host.Reset();
-			PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
+			PrefsFile = Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".txt");
 			Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", PrefsFile);
 			Host.Output = Lines.Add;
 			Example.Scenes.Build(scene, option);
@@ -55,6 +55,8 @@ namespace Tests
 			StandIns.StandIn.StopAll();
 			Host.Reset();
 			Host.Output = Console.WriteLine;
+			File.Delete(PrefsFile);
+			Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", null);
 		}
 	}
 }
