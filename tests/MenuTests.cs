@@ -210,7 +210,7 @@ namespace Tests
 				s.Do("click Playground");
 				Assert.True(s.Shows("Label \"Loading Playground...\" style MessageBoxText"));
 				s.Do("wait 0.1");
-				Assert.True(s.Shows("[N] Next environment state") && s.Shows("Interstellar Marines ver. "));
+				Assert.True(s.Shows("[N] Next environment state") && s.Shows(" ver. " + BuildInfo.Instance.PrettyVersion));
 				Assert.False(s.Shows("MenuBox"));
 				s.Do("key U");
 				Assert.False(s.Shows("WatermarkUpperLeftLabel") || s.Shows("WatermarkLowerLeftLabel"));
