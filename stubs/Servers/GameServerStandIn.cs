@@ -10,7 +10,7 @@ namespace StandIns
 	public class GameServerStandIn : StandIn, IGameWire
 	{
 		// The scene views with manual IDs (the network contract).
-		const int ChatView = 1, GameModeView = 2, GameManagerView = 3;
+		const int GameModeView = 2, GameManagerView = 3;
 		// GameModeDeathmatch.State values, sent as ints.
 		const int Countdown = 1, Running = 2, RoundEnded = 3;
 

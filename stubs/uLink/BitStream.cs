@@ -22,7 +22,7 @@ namespace uLink
 			writing = true;
 		}
 
-		/// <summary>A stream reading the given bytes (isReading).</summary>
+		/// <summary>A stream reading the given bytes.</summary>
 		public BitStream(byte[] data, bool isTypeSafe = false)
 		{
 			buffer = data ?? new byte[0];
@@ -31,7 +31,6 @@ namespace uLink
 		}
 
 		public bool isWriting { get { return writing; } }
-		public bool isReading { get { return !writing; } }
 
 		/// <summary>Bytes not read yet.</summary>
 		public int bytesRemaining { get { return length - position; } }

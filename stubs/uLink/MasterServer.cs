@@ -25,7 +25,6 @@ namespace uLink
 	{
 		public static string ipAddress = "127.0.0.1";
 		public static int port = 23466;
-		public static string gameType = "Deathmatch";
 
 		class Poll
 		{

@@ -31,8 +31,6 @@ namespace uLink
 	/// <summary>Identifies a network view across the connection; 0 is unassigned.</summary>
 	public struct NetworkViewID
 	{
-		public static readonly NetworkViewID unassigned = new NetworkViewID(0);
-
 		public readonly int id;
 
 		public NetworkViewID(int id)
@@ -40,8 +38,6 @@ namespace uLink
 			this.id = id;
 		}
 
-		public static bool operator ==(NetworkViewID lhs, NetworkViewID rhs) { return lhs.id == rhs.id; }
-		public static bool operator !=(NetworkViewID lhs, NetworkViewID rhs) { return lhs.id != rhs.id; }
 		public override bool Equals(object other) { return other is NetworkViewID && ((NetworkViewID)other).id == id; }
 		public override int GetHashCode() { return id; }
 		public override string ToString() { return "ViewID " + id; }

@@ -31,7 +31,6 @@ namespace uLobby
 	public interface IAccount
 	{
 		AccountID id { get; }
-		string name { get; }
 	}
 
 	public class Account : IAccount

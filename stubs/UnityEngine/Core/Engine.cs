@@ -71,8 +71,7 @@ namespace UnityEngine
 		internal static void AddRequired(GameObject go, Type type)
 		{
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true)) {
-				foreach (Type t in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-					if (t != null && go.GetComponent(t) == null) go.AddComponent(t);
+				if (go.GetComponent(rc.m_Type0) == null) go.AddComponent(rc.m_Type0);
 			}
 		}
 

@@ -91,6 +91,5 @@ namespace UnityEngine
 		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, ""); }
 	}
 }

@@ -26,8 +26,6 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
 
-		public static void LoadLevel(int index) { Host.LoadLevel(index); }
-
 		public static void LoadLevel(string name)
 		{
 			int index = Host.LevelIndex(name);
@@ -59,16 +57,10 @@ namespace UnityEngine
 		public static void LogError(object message) { Host.Output("[Error] " + Text(message)); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Host.Output("[Exception] " + exception); }
-		public static void LogException(Exception exception, Object context) { LogException(exception); }
 
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
 	}
 
 	public sealed class Resources

@@ -100,7 +100,6 @@ namespace UnityEngine
 		public Texture image;
 		public string tooltip = "";
 
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 		public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
 		public GUIContent(Texture image) { this.image = image; }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): particles (ParticleSystem, legacy ParticleEmitter).
+// Stand-in for the Unity engine (UnityEngine): particles (ParticleSystem).
 // Nothing is drawn: a system counts the particles emitted into it.
 namespace UnityEngine
 {
@@ -13,9 +13,5 @@ namespace UnityEngine
 		{
 			this.count += count;
 		}
-	}
-
-	public class ParticleEmitter : Component
-	{
 	}
 }

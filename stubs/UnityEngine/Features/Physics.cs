@@ -31,11 +31,6 @@ namespace UnityEngine
 				return -1;
 			return Array.IndexOf(names, layerName);
 		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < names.Length ? names[layer] : "";
-		}
 	}
 
 	public struct RaycastHit
@@ -56,8 +51,6 @@ namespace UnityEngine
 		public Vector3 normal { get { return hitNormal; } set { hitNormal = value; } }
 		public float distance { get { return hitDistance; } set { hitDistance = value; } }
 		public Collider collider { get { return hitCollider; } }
-		public Transform transform { get { return hitCollider != null ? hitCollider.transform : null; } }
-		public Rigidbody rigidbody { get { return hitCollider != null ? hitCollider.attachedRigidbody : null; } }
 	}
 
 	public class Physics
@@ -65,11 +58,6 @@ namespace UnityEngine
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, distance, layerMask);
-		}
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
@@ -244,7 +232,6 @@ namespace UnityEngine
 
 	public sealed class PhysicMaterial : Object
 	{
-		public PhysicMaterial() { }
 		public PhysicMaterial(string name) { this.name = name; }
 	}
 
@@ -349,11 +336,9 @@ namespace UnityEngine
 		public float stepOffset = 0.3f;
 		Vector3 lastVelocity;
 		bool grounded;
-		CollisionFlags flags;
 
 		public bool isGrounded { get { return grounded; } }
 		public Vector3 velocity { get { return lastVelocity; } }
-		public CollisionFlags collisionFlags { get { return flags; } }
 
 		internal override void LocalBox(out Vector3 c, out Vector3 half)
 		{
@@ -384,9 +369,8 @@ namespace UnityEngine
 			if (grounded)
 				motion.y += rest - newBottom;
 			self.position = start + motion;
-			flags = grounded ? CollisionFlags.Below : CollisionFlags.None;
 			lastVelocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-			return flags;
+			return grounded ? CollisionFlags.Below : CollisionFlags.None;
 		}
 	}
 

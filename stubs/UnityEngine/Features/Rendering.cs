@@ -112,7 +112,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		public Shader shader;
-		Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
 		public Material(Shader shader)
 		{
@@ -123,21 +122,10 @@ namespace UnityEngine
 		{
 			name = source.name;
 			shader = source.shader;
-			colors = new Dictionary<string, Color>(source.colors);
 		}
 
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-
-		public void SetColor(string propertyName, Color color)
-		{
-			colors[propertyName] = color;
-		}
-
-		public Color GetColor(string propertyName)
-		{
-			Color c;
-			return colors.TryGetValue(propertyName, out c) ? c : Color.white;
-		}
+		// Nothing reads a material's colours back: setting one is accepted and dropped.
+		public void SetColor(string propertyName, Color color) { }
 	}
 
 	public class Texture : Object
