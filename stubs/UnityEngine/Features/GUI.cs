@@ -43,7 +43,6 @@ namespace UnityEngine
 		internal static string pendingClick, pendingType;
 		internal static int pendingClickSkip;
 		internal static Dictionary<int, float> pendingSliders = new Dictionary<int, float>();
-		static readonly Dictionary<Type, MethodInfo> onGuiMethods = new Dictionary<Type, MethodInfo>();
 
 		// One frame of OnGUI: a KeyDown pass for each key pressed this frame, a KeyUp pass for each
 		// released, then the pass that records the controls and takes the host's clicks and typing.
@@ -104,7 +103,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour b in behaviours) {
 				if (b == null || !b.enabled || !b.gameObject.activeInHierarchy)
 					continue;
-				MethodInfo m = FindOnGui(b.GetType());
+				MethodInfo m = Engine.Method0(b.GetType(), "OnGUI");
 				if (m == null)
 					continue;
 				currentSkin = null;
@@ -126,17 +125,6 @@ namespace UnityEngine
 				}
 			}
 			recording = false;
-		}
-
-		static MethodInfo FindOnGui(Type t)
-		{
-			MethodInfo m;
-			if (onGuiMethods.TryGetValue(t, out m))
-				return m;
-			for (Type c = t; c != null && m == null; c = c.BaseType)
-				m = c.GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-			onGuiMethods[t] = m;
-			return m;
 		}
 
 		internal static void BeginGroup(string kind)
