@@ -251,7 +251,7 @@ namespace Tests
 				Assert.False(target.IsAlive);
 				Assert.False(target.collider.enabled);
 				Assert.Equal(1, me.Kills);
-				Assert.NotEmpty(target.GetComponentsInChildren<Rigidbody>().Where(r => !r.isKinematic && r.useGravity));
+				Assert.Contains(target.GetComponentsInChildren<Rigidbody>(), r => !r.isKinematic && r.useGravity);
 				Assert.Null(dropped.transform.parent);
 				Assert.Equal(LayerMask.NameToLayer("Debris"), dropped.gameObject.layer);
 				Assert.NotNull(dropped.GetComponent<Rigidbody>());
