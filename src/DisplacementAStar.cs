@@ -51,8 +51,10 @@ public class DisplacementAStar : MonoBehaviour
 					}	
 				}
 				// The path runs from the destination back to the start, so path[1] is the node
-				// next to the destination. This needs at least two entries.
-				audioGhost.transform.position = path[1].transform.position;
+				// next to the destination. A path of the start alone (the destination not reached)
+				// keeps the ghost there with the straight-line distance, as when findPath is off.
+				audioGhost.transform.position = path[Mathf.Min(1, path.Length - 1)].transform.position;
+				if(path.Length == 1){ audioSourceDistance = Vector3.Distance(audioGhost.transform.position,character.transform.position); }
 			}
 			else
 			{
@@ -146,10 +148,8 @@ public class DisplacementAStar : MonoBehaviour
 								//check if the G cost to the new node is less than the next nodes current G score
 								//if it is then the new score needs to be calculated
 								//the cost to get to the de closed node
-								float G = currentNodeComponent.G + currentChildNodeComponent.movementCost;
-								// This compares against the current node's own G, so an open node
-								// keeps its first parent.
-								if(G < currentNodeComponent.G)
+								float G = currentNodeComponent.G + currentNodeComponent.childrenDistance[adjacentIndex];
+								if(G < currentChildNodeComponent.G)
 								{
 							
 									currentChildNodeComponent.parent = currentNode.transform;

@@ -154,8 +154,8 @@
 							// if the movement costs are smaller, then the child nodes get the new parent and some values are recalculated.
 							if(coming.ContainsValue(child))
 							{
-								float Z = currentnode.G + cNode.movementCost;
-								if(Z < currentnode.G)
+								float Z = currentnode.G + currentnode.childrenDistance[count];
+								if(Z < cNode.G)
 								{
 									// if the movement-costs, which result from the normal path are higher,
 									// than the new and cheaper path, the value will be changed.

@@ -28,6 +28,8 @@ private List<KNode> characterNodes = new List<KNode>();
 	
 	public void Play()
 	{
+		// Copies destroyed when their clip ended leave the list.
+		audioGhosts.RemoveAll(ghost => !ghost);
 		// The same volume, including both positions being in none, plays the sound at the emitter.
 		if (KPathManager.instance.getMyKVolume(KPathManager.instance.character.transform.position) == KPathManager.instance.getMyKVolume(transform.position))
 		{
@@ -35,6 +37,7 @@ private List<KNode> characterNodes = new List<KNode>();
 			instance.transform.position = transform.position;
 			audioGhosts.Add(instance);
 			instance.Play();
+			Destroy(instance.gameObject, instance.clip.length);
 		} 
 		else 
 		{
@@ -62,6 +65,7 @@ private List<KNode> characterNodes = new List<KNode>();
 						instance.GetComponent<AudioHighPassFilter>().cutoffFrequency = 22000/(instance.volume*150)-100;
 						audioGhosts.Add(instance);
 						instance.Play();
+						Destroy(instance.gameObject, instance.clip.length);
 					}
 				}
 			}

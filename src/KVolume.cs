@@ -33,11 +33,11 @@ public class KVolume : MonoBehaviour {
 	}
     
     /// <summary>
-    /// These have no collider filter, so any object entering adds the nodes again and duplicates
-    /// pile up in the list.
+    /// Only the character entering or leaving changes its neighbour nodes.
     /// </summary>
-    void OnTriggerEnter()
+    void OnTriggerEnter(Collider other)
     {
+    	if (other != character) return;
     	KCharacterNeighbourNodes ckn = character.GetComponent<KCharacterNeighbourNodes>();
     	foreach(KNode n in nodes)
     	{
@@ -45,8 +45,9 @@ public class KVolume : MonoBehaviour {
     	}
     }
     
-    void OnTriggerExit()
+    void OnTriggerExit(Collider other)
     {
+    	if (other != character) return;
     	KCharacterNeighbourNodes ckn = character.GetComponent<KCharacterNeighbourNodes>();
     	foreach(KNode n in nodes)
     	{

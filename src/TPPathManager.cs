@@ -192,10 +192,8 @@ public class TPPathManager : MonoBehaviour
 								//check if the G cost to the new node is less than the next nodes current G score
 								//if it is then the new score needs to be calculated
 								//the cost to get to the de closed node
-								float G = currentNodeComponent.G + currentChildNodeComponent.movementCost;
-								// This compares against the current node's own G, not the child's,
-								// so a node already open keeps its first parent and cost.
-								if(G < currentNodeComponent.G)
+								float G = currentNodeComponent.G + currentNodeComponent.children[currentChildNode];
+								if(G < currentChildNodeComponent.G)
 								{
 							
 									currentChildNodeComponent.parent = currentNode.transform;								

@@ -57,18 +57,19 @@ public class TPVolume : MonoBehaviour
 	}
 	
 	
-	void OnTriggerEnter()
+	void OnTriggerEnter(Collider other)
 	{
-		UpdateCharacterNeighbourNodes();
+		if(other == TPPathManager.instance.character){ UpdateCharacterNeighbourNodes(); }
 	}
 	
 	/// <summary>
 	/// A node that hits this box during the first 5 seconds joins this room; its Rigidbody is
-	/// removed so it stops moving.
+	/// removed so it stops moving. Other bodies are left alone.
 	/// </summary>
 	void OnCollisionEnter(Collision collision)
 	{
 		TPNode node = collision.gameObject.GetComponent<TPNode>();
+		if(!node){return;}
 		nodes.Add(node);
 		Destroy(node.GetComponent<Rigidbody>());
 	}

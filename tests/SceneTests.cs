@@ -36,6 +36,8 @@ namespace Tests
 					"[Audio] play k_beep at (-2.0, 1.0, 2.0) volume 0.49 pan 1.00 lowpass 2877 highpass 199",
 					"[Audio] play k_beep at (5.0, 1.0, 0.0) volume 0.58 pan 1.00 lowpass 3453 highpass 155",
 				}, s.Printed("[Audio]", mark));
+				s.Do("wait 1");
+				Assert.Equal(0, Count("KSoundSource(Clone)"));
 
 				mark = s.Lines.Count;
 				s.Do("move Character 21 1 0", "wait 5");
@@ -49,6 +51,10 @@ namespace Tests
 		public void TPSoundPlaysOccludedHereThenCopiesAtTheDoorEachDestroyedWhenItsClipEnds()
 		{
 			using (var s = new Session("sound-tp")) {
+				GameObject crate = new GameObject("Crate");
+				crate.AddComponent<BoxCollider>();
+				crate.AddComponent<Rigidbody>();
+				crate.transform.position = new Vector3(-3, 1, 3);
 				s.Do("wait 9.9");
 				Assert.Empty(s.Printed("[Audio]"));
 				s.Do("wait 0.2");
@@ -72,6 +78,7 @@ namespace Tests
 				Assert.Equal(2, Count("TPReverbSource(Clone)"));
 				s.Do("wait 0.5");
 				Assert.Equal(0, Count("TPReverbSource(Clone)"));
+				Assert.Empty(s.Printed("[Exception]"));
 			}
 		}
 
@@ -87,6 +94,11 @@ namespace Tests
 				}, s.Printed("[Audio]"));
 
 				int mark = s.Lines.Count;
+				s.Do("move Character 40 1 0", "wait 3");
+				Assert.Contains("[Audio] play displacement_hum at (0.0, 1.0, 2.0) volume 0.33 pan 1.00 lowpass 2197 highpass 341",
+					s.Printed("[Audio]", mark));
+
+				mark = s.Lines.Count;
 				s.Do("move Character 10 1 0", "wait 3");
 				Assert.Contains("[Audio] play displacement_hum at (5.0, 1.0, 0.0) volume 0.83 pan 1.00 lowpass 8474 highpass 77",
 					s.Printed("[Audio]", mark));
@@ -98,6 +110,48 @@ namespace Tests
 					"[Audio] play displacement_hum at (0.0, 1.0, 2.0) volume 0.96 pan 1.00 lowpass 39355 highpass 52",
 				}, s.Printed("[Audio]", mark));
 				Assert.False(GameObject.Find("AStar").GetComponent<DisplacementAStar>().findPath);
+			}
+		}
+
+		// A graph S-P, S-Q, P-X, Q-X, X-E: P looks best first and queues X, but X is nearer through Q.
+		static readonly string[] Names = { "S", "P", "Q", "X", "E" };
+		static readonly Vector3[] Places = { new Vector3(0, 0, 0), new Vector3(8, 0, 2), new Vector3(8, 0, -6), new Vector3(14, 0, -6), new Vector3(20, 0, 0) };
+		static readonly int[][] Links = { new[] { 1, 2 }, new[] { 0, 3 }, new[] { 0, 3 }, new[] { 1, 2, 4 }, new[] { 3 } };
+
+		static T[] Graph<T>(System.Action<T, T> link) where T : Component
+		{
+			T[] nodes = Names.Select((name, i) => {
+				GameObject go = new GameObject(name);
+				go.transform.position = Places[i];
+				return go.AddComponent<T>();
+			}).ToArray();
+			for (int i = 0; i < nodes.Length; i++)
+				foreach (int j in Links[i])
+					link(nodes[i], nodes[j]);
+			return nodes;
+		}
+
+		// Rule (jobs 24-26): each path search moves a queued node to a cheaper route found later
+		[Fact]
+		public void PathSearchesTakeTheCheaperRouteToAQueuedNode()
+		{
+			using (new Session("sound-k")) {
+				string[] route = { "E", "X", "Q", "S" };
+				KNode[] k = Graph<KNode>((a, b) => a.children.Add(b));
+				foreach (KNode n in k)
+					n.Initialize();
+				Assert.Equal(route, new GameObject().AddComponent<KPathManager>().FindPath(k[0], k[4]).Select(t => t.name));
+
+				TPNode[] tp = Graph<TPNode>((a, b) => a.children.Add(b, Vector3.Distance(a.transform.position, b.transform.position)));
+				Assert.Equal(route, new GameObject().AddComponent<TPPathManager>().FindPath(tp[0], tp[4], true).Select(t => t.name));
+
+				DisplacementNode[] d = Graph<DisplacementNode>((a, b) => a.children.Add(b));
+				foreach (DisplacementNode n in d)
+					n.Initialize();
+				DisplacementAStar aStar = new GameObject().AddComponent<DisplacementAStar>();
+				aStar.startingNode = d[0];
+				aStar.destinationNode = d[4];
+				Assert.Equal(route, aStar.FindPath().Select(t => t.name));
 			}
 		}
 
