@@ -160,7 +160,6 @@ namespace Example
 			Scenes.Box(hitBox, 1, 1, 1).sharedMaterial = metal;
 			LightHandler handler = lamp.AddComponent<LightHandler>();
 			handler.hitColliders = new Collider[] { hitBox.GetComponent<Collider>() };
-			handler.lightColors = new[] { Color.white };
 			handler.currentLightState = LightHandler.LightState.On;
 			handler.hitPoints = 5; // a first hit (1 or 2 points) leaves 60 % or more: Impact
 			handler.onLSD.sounds.sounds = new[] { Placeholders.Clip("LampHum", 4) };

@@ -869,7 +869,7 @@ public partial class GameUI : MonoBehaviour
 			GUILayout.BeginVertical("MissionsContainer");
 
 			//Calculate how may rows are needed (two missions per row)
-			int numRows = playgroundMissions.Length / 2 + 1;
+			int numRows = (playgroundMissions.Length + 1) / 2;
 
 			int i;
 			if(numRows >= 1)
@@ -903,7 +903,7 @@ public partial class GameUI : MonoBehaviour
 				GUILayout.EndHorizontal();
 				
 				//Put some fixed space between the rows
-				if(numRows >= 2 && i < numRows-2)
+				if(numRows >= 2 && i < numRows-1)
 					GUILayout.Space(5f); //Don't put space after very last row!
 			}
 			GUILayout.EndVertical();

@@ -71,7 +71,7 @@ public class LightHandler : uLink.MonoBehaviour
     }
 
     public Color[] lightColors;//Incase the lightsource shouldn't be white, this collection lets you set what colors that this emitter will randomly choose from when it starts to run.
-    private Color lightColor;//The randomly chosen color
+    private Color lightColor = Color.white;//The randomly chosen color, white without lightColors
 
     public Collider[] hitColliders;//Collects the hitcolliders that this script will listen to
 
@@ -131,8 +131,9 @@ public class LightHandler : uLink.MonoBehaviour
     private bool isDoneAnimating = true;//A check that determines when we are actually going to update the light source settings.
     private int repeat = 1;
     /// <summary>
-    /// Starts at -1 so the first animating pass never equals repeat. That forces the setup branch,
-    /// which rolls random values, starts sounds and emits fx before any curve is played.
+    /// Set to -1 as each state (and each loop of a looping state) begins, so its first animating
+    /// pass never equals repeat. That forces the setup branch, which rolls random values, starts
+    /// sounds and emits fx before any curve is played.
     /// </summary>
     private int currentRepeat = -1;//We must check whether the last repetition was the same, because we stop if we are at max repetitions and at the end of a curve.
     private float intensity = 1f;
@@ -382,9 +383,10 @@ public class LightHandler : uLink.MonoBehaviour
     //Decides which values that are random and initializes values that will be used when defining the new state 
     private void initNewState()
     {
-        //Reseting timers
+        //Reseting timers, and the repetition so the new state's first pass sets it up
         flickerTime = 0;
         waitTimer = 0;
+        currentRepeat = -1;
 
         //getting new random values 
         GetRandomValues();
@@ -523,6 +525,7 @@ public class LightHandler : uLink.MonoBehaviour
 
                         waitTimer = 0;
                         flickerTime = 0;
+                        currentRepeat = -1;
                         // if any sounds are playing we want them to be shut down
                         if (aS.isPlaying)
                         {

@@ -16,6 +16,12 @@ public class LobbyGUI : MonoBehaviour
 		uLobby.Lobby.OnPeerDisconnected += HandleLobbyOnPeerDisconnected;
 	}
 	
+	void OnDestroy()
+	{
+		uLobby.Lobby.RemoveListener(this);
+		uLobby.Lobby.OnPeerDisconnected -= HandleLobbyOnPeerDisconnected;
+	}
+	
 	/// <summary>
 	/// Clears the selection so the details panel never refers to a peer that has left.
 	/// </summary>

@@ -10,7 +10,8 @@ public class RagdollPrototype : MonoBehaviour {
     private Collider col;
 
     private bool ragdollSpawned = false;
-    private Transform killedPosition;
+    private Vector3 killedPosition;
+    private Quaternion killedRotation;
     private float timer = 0.0f;
 	
 	/// <summary>
@@ -25,9 +26,9 @@ public class RagdollPrototype : MonoBehaviour {
 
     private void SpawnRagdoll()
     {
-        // This keeps a reference to the live transform, not a copy, so the pose restored later is
-        // whatever the transform holds at that moment.
-        killedPosition = this.gameObject.transform;
+        // The pose at the hit, restored when the ragdoll is removed.
+        killedPosition = this.gameObject.transform.position;
+        killedRotation = this.gameObject.transform.localRotation;
         this.animation.Stop();
         // The main collider is switched off so it does not fight the ragdoll's bone colliders.
         this.col.enabled = false;
@@ -53,8 +54,8 @@ public class RagdollPrototype : MonoBehaviour {
 
     private void RemoveRagdoll()
     {
-        this.gameObject.transform.position = killedPosition.position;
-        this.gameObject.transform.localRotation = killedPosition.localRotation;
+        this.gameObject.transform.position = killedPosition;
+        this.gameObject.transform.localRotation = killedRotation;
         this.animation.Play();
         this.col.enabled = true;
 

@@ -361,8 +361,8 @@ public class WeaponSMG : uLink.MonoBehaviour
         SkinnedMeshRenderer componentInChildren = this.GetComponentInChildren<SkinnedMeshRenderer>();
         if (!((Object) componentInChildren != (Object) null))
             return;
-        // The gun is unparented to become loose debris. It is flung forward and right at 3 units
-        // per second each.
+        // The gun is unparented to become loose debris. It keeps its owner's velocity and is
+        // flung forward and right at 3 units per second each on top of it.
         this.transform.parent = null;
         this.gameObject.layer = LayerMask.NameToLayer("Debris");
         Rigidbody rigidbody = this.gameObject.AddComponent<Rigidbody>();
@@ -370,7 +370,7 @@ public class WeaponSMG : uLink.MonoBehaviour
         rigidbody.useGravity = true;
         rigidbody.velocity = this.marineOwner.SmoothedVelocity;
         rigidbody.drag = 1f;
-        rigidbody.velocity = this.transform.forward * 3f + this.transform.right * 3f;
+        rigidbody.velocity += this.transform.forward * 3f + this.transform.right * 3f;
         BoxCollider boxCollider = ((Component) componentInChildren).gameObject.AddComponent<BoxCollider>();
         // The box roughly covers the gun body in the renderer's local space.
         boxCollider.size = new Vector3(0.08f, 0.21f, 0.63f);

@@ -293,14 +293,21 @@ namespace Tests
 				LightHandler lamp = Find<LightHandler>("Lamp");
 				Light light = Find<Light>("LampLight");
 				Assert.Equal(LightHandler.LightState.On, lamp.CurrentLightState);
+				Assert.Equal(Color.white, light.color);
 				int mark = s.Lines.Count;
 
+				// One repetition a state, as each state before it ended: each new state still plays its flicker.
+				lamp.impactLSD.repeatsMax = lamp.damagedLSD.repeatsMax = lamp.killLSD.repeatsMax = 1;
 				var states = new List<LightHandler.LightState>();
 				// Single shots, each long enough apart for a Damaged lamp's flicker to start (0.1 to 0.5 s).
 				for (int shot = 0; shot < 6 && lamp.hitPoints > 0; shot++) {
+					int before = s.Lines.Count;
+					LightHandler.LightState last = lamp.CurrentLightState;
 					s.Do("key Mouse0");
 					states.Add(lamp.CurrentLightState);
 					s.Do("wait 0.6");
+					if (states.Last() != last && states.Last() != LightHandler.LightState.kill)
+						Assert.NotEmpty(s.Printed("Flicker", before));
 				}
 				Assert.Equal(LightHandler.LightState.Impact, states[0]);
 				Assert.Contains(LightHandler.LightState.Damaged, states);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Tests
@@ -26,6 +27,18 @@ namespace Tests
 				Assert.True(s.Shows("Client: Account logged out: test12"));
 				Assert.False(uLobby.AccountManager.isLoggedIn);
 				Assert.True(s.Shows("Button \"Login\""));
+			}
+		}
+
+		// Rule (job 21): a failed connect leaves nothing subscribed, so the next try reports once
+		[Fact]
+		public void EachFailedLobbyConnectIsReportedOnce()
+		{
+			using (var s = new Session("lobby")) {
+				GameLobby.LobbyClient.lobbyPort = 1;
+				s.Do("click Client", "wait 0.1", "click Client", "wait 0.1");
+				Assert.Equal(2, s.Gui.Count(c => c.Contains("Client: Failed to connect to Lobby!")));
+				Assert.True(s.Shows("Button \"Client\""));
 			}
 		}
 

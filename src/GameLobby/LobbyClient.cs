@@ -61,8 +61,10 @@ namespace GameLobby
 				
 				SimpleConsole.AddMessage("Client: Sending login request...");
 				uLobby.Lobby.RPC("RPCLobby_MasterLogin", uLobby.Lobby.lobby, username, password);
-				// The timer is not cancelled when a reply arrives. LoginTimeout checks
-				// IsLoggingIn, so it does nothing once a reply has cleared the flag.
+				// An earlier request's timer is cancelled; the timer is not cancelled when a reply
+				// arrives. LoginTimeout checks IsLoggingIn, so it does nothing once a reply has
+				// cleared the flag.
+				instance.CancelInvoke("LoginTimeout");
 				instance.Invoke("LoginTimeout", 20);
 				
 				return true;
@@ -125,6 +127,7 @@ namespace GameLobby
 		void HandleLobbyOnFailedToConnect(LobbyConnectionError error)
 		{
 			SimpleConsole.AddMessage("Client: Failed to connect to Lobby!");
+			UnsubscribeEvents();
 		}
 		
 		void HandleLobbyOnDisconnected()

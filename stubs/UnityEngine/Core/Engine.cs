@@ -327,6 +327,11 @@ namespace UnityEngine
 			s_Invokes.Add(new InvokeEntry { owner = mb, method = method, due = Time.s_Time + time });
 		}
 
+		internal static void CancelInvoke(MonoBehaviour mb, string method)
+		{
+			s_Invokes.RemoveAll(e => ReferenceEquals(e.owner, mb) && e.method == method);
+		}
+
 		internal static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_Invokes.ToArray()) {
