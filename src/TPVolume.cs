@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// A room box: its nodes are linked all-to-all, and when something enters, the listener node is
+/// A room box: its nodes are linked all-to-all, and when the listener enters, its node is
 /// attached to the nodes of this room.
 /// </summary>
 public class TPVolume : MonoBehaviour 

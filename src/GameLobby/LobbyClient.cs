@@ -61,8 +61,8 @@ namespace GameLobby
 				
 				SimpleConsole.AddMessage("Client: Sending login request...");
 				uLobby.Lobby.RPC("RPCLobby_MasterLogin", uLobby.Lobby.lobby, username, password);
-				// An earlier request's timer is cancelled; the timer is not cancelled when a reply
-				// arrives. LoginTimeout checks IsLoggingIn, so it does nothing once a reply has
+				// A timer left from an earlier request is cancelled first. A reply does not cancel
+				// the timer: LoginTimeout checks IsLoggingIn, so it does nothing once a reply has
 				// cleared the flag.
 				instance.CancelInvoke("LoginTimeout");
 				instance.Invoke("LoginTimeout", 20);
