@@ -116,7 +116,7 @@ public class WeaponSMG : uLink.MonoBehaviour
     {
         get
         {
-            return (Object) this.marineOwner != (Object) null && this.marineOwner.IsLocallyControlled;
+            return this.marineOwner != null && this.marineOwner.IsLocallyControlled;
         }
     }
 
@@ -124,7 +124,7 @@ public class WeaponSMG : uLink.MonoBehaviour
     {
         get
         {
-            if ((bool) ((Object) this.marineOwner))
+            if (this.marineOwner)
                 return this.marineOwner.IsAlive;
             return false;
         }
@@ -145,8 +145,8 @@ public class WeaponSMG : uLink.MonoBehaviour
         if (!this.InitWeaponPrefab() || !this.InitExtensionPrefabs() || !this.InitAnimations())
             return;
         this.InitAudioPrefab();
-        Collider[] componentsInChildren = this.GetComponentsInChildren<Collider>();
-        foreach (Collider collider in componentsInChildren)
+        Collider[] colliders = this.GetComponentsInChildren<Collider>();
+        foreach (Collider collider in colliders)
             collider.enabled = false;
         // 0.085 s per shot is about 706 rounds per minute.
         this.fireDuration = 0.085f;
@@ -156,124 +156,124 @@ public class WeaponSMG : uLink.MonoBehaviour
 
     private bool InitWeaponPrefab()
     {
-        if ((Object) this.weaponPrefab == (Object) null)
+        if (this.weaponPrefab == null)
         {
             this.enabled = false;
             return false;
         }
-        this.weapon = Object.Instantiate((Object) this.weaponPrefab) as GameObject;
+        this.weapon = Object.Instantiate(this.weaponPrefab) as GameObject;
         this.weapon.transform.parent = this.transform;
         this.weapon.transform.localPosition = Vector3.zero;
         this.weapon.transform.localRotation = Quaternion.identity;
-        SkinnedMeshRenderer componentInChildren = this.weapon.GetComponentInChildren<SkinnedMeshRenderer>();
-        if ((Object) componentInChildren != (Object) null && this.weaponMaterials != null)
-            componentInChildren.materials = this.weaponMaterials;
+        SkinnedMeshRenderer weaponRenderer = this.weapon.GetComponentInChildren<SkinnedMeshRenderer>();
+        if (weaponRenderer != null && this.weaponMaterials != null)
+            weaponRenderer.materials = this.weaponMaterials;
         return true;
     }
 
     private bool InitExtensionPrefabs()
     {
-        if ((Object) this.scopePrefab != (Object) null)
+        if (this.scopePrefab != null)
         {
             // A configured attachment whose bone is missing aborts the rest of the init chain.
-            Transform transform1 = this.weapon.transform.Find(this.scopeBonePath);
-            if ((Object) null == (Object) transform1)
+            Transform bone = this.weapon.transform.Find(this.scopeBonePath);
+            if (bone == null)
                 return false;
-            this.scope = Object.Instantiate((Object) this.scopePrefab) as GameObject;
-            if ((Object) this.scope != (Object) null)
+            this.scope = Object.Instantiate(this.scopePrefab) as GameObject;
+            if (this.scope != null)
             {
-                this.scope.transform.parent = transform1;
+                this.scope.transform.parent = bone;
                 this.scope.transform.localRotation = Quaternion.identity;
                 this.scope.transform.localPosition = Vector3.zero;
                 this.scope.transform.localScale = Vector3.one;
-                Renderer componentInChildren = this.scope.GetComponentInChildren<Renderer>();
-                if ((Object) componentInChildren != (Object) null && this.scopeMaterials != null)
-                    componentInChildren.materials = this.scopeMaterials;
+                Renderer attachmentRenderer = this.scope.GetComponentInChildren<Renderer>();
+                if (attachmentRenderer != null && this.scopeMaterials != null)
+                    attachmentRenderer.materials = this.scopeMaterials;
             }
         }
-        if ((Object) this.isFrontPrefab != (Object) null)
+        if (this.isFrontPrefab != null)
         {
-            Transform transform = this.weapon.transform.Find(this.isFrontBonePath);
-            if ((Object) null == (Object) transform)
+            Transform bone = this.weapon.transform.Find(this.isFrontBonePath);
+            if (bone == null)
                 return false;
-            this.isFront = Object.Instantiate((Object) this.isFrontPrefab) as GameObject;
-            if ((Object) this.isFront != (Object) null)
+            this.isFront = Object.Instantiate(this.isFrontPrefab) as GameObject;
+            if (this.isFront != null)
             {
-                this.isFront.transform.parent = transform;
+                this.isFront.transform.parent = bone;
                 this.isFront.transform.localRotation = Quaternion.identity;
                 this.isFront.transform.localPosition = Vector3.zero;
                 this.isFront.transform.localScale = Vector3.one;
-                Renderer componentInChildren = this.isFront.GetComponentInChildren<Renderer>();
-                if ((Object) componentInChildren != (Object) null && this.isFrontMaterials != null)
-                    componentInChildren.materials = this.isFrontMaterials;
+                Renderer attachmentRenderer = this.isFront.GetComponentInChildren<Renderer>();
+                if (attachmentRenderer != null && this.isFrontMaterials != null)
+                    attachmentRenderer.materials = this.isFrontMaterials;
             }
         }
-        if ((Object) this.isBackPrefab != (Object) null)
+        if (this.isBackPrefab != null)
         {
-            Transform transform = this.weapon.transform.Find(this.isBackBonePath);
-            if ((Object) null == (Object) transform)
+            Transform bone = this.weapon.transform.Find(this.isBackBonePath);
+            if (bone == null)
                 return false;
-            this.isBack = Object.Instantiate((Object) this.isBackPrefab) as GameObject;
-            if ((Object) this.isBack != (Object) null)
+            this.isBack = Object.Instantiate(this.isBackPrefab) as GameObject;
+            if (this.isBack != null)
             {
-                this.isBack.transform.parent = transform;
+                this.isBack.transform.parent = bone;
                 this.isBack.transform.localRotation = Quaternion.identity;
                 this.isBack.transform.localPosition = Vector3.zero;
                 this.isBack.transform.localScale = Vector3.one;
-                Renderer componentInChildren = this.isBack.GetComponentInChildren<Renderer>();
-                if ((Object) componentInChildren != (Object) null && this.isBackMaterials != null)
-                    componentInChildren.materials = this.isBackMaterials;
+                Renderer attachmentRenderer = this.isBack.GetComponentInChildren<Renderer>();
+                if (attachmentRenderer != null && this.isBackMaterials != null)
+                    attachmentRenderer.materials = this.isBackMaterials;
             }
         }
-        if ((Object) this.buttstockPrefab != (Object) null)
+        if (this.buttstockPrefab != null)
         {
-            Transform transform = this.weapon.transform.Find(this.buttstockBonePath);
-            if ((Object) null == (Object) transform)
+            Transform bone = this.weapon.transform.Find(this.buttstockBonePath);
+            if (bone == null)
                 return false;
-            this.buttstock = Object.Instantiate((Object) this.buttstockPrefab) as GameObject;
-            if ((Object) this.buttstock != (Object) null)
+            this.buttstock = Object.Instantiate(this.buttstockPrefab) as GameObject;
+            if (this.buttstock != null)
             {
-                this.buttstock.transform.parent = transform;
+                this.buttstock.transform.parent = bone;
                 this.buttstock.transform.localRotation = Quaternion.identity;
                 this.buttstock.transform.localPosition = Vector3.zero;
                 this.buttstock.transform.localScale = Vector3.one;
-                Renderer componentInChildren = this.buttstock.GetComponentInChildren<Renderer>();
-                if ((Object) componentInChildren != (Object) null && this.buttstockMaterials != null)
-                    componentInChildren.materials = this.buttstockMaterials;
+                Renderer attachmentRenderer = this.buttstock.GetComponentInChildren<Renderer>();
+                if (attachmentRenderer != null && this.buttstockMaterials != null)
+                    attachmentRenderer.materials = this.buttstockMaterials;
             }
         }
-        if ((Object) this.magPrefab != (Object) null)
+        if (this.magPrefab != null)
         {
-            Transform transform = this.weapon.transform.Find(this.magBonePath);
-            if ((Object) null == (Object) transform)
+            Transform bone = this.weapon.transform.Find(this.magBonePath);
+            if (bone == null)
                 return false;
-            this.mag = Object.Instantiate((Object) this.magPrefab) as GameObject;
-            if ((Object) this.mag != (Object) null)
+            this.mag = Object.Instantiate(this.magPrefab) as GameObject;
+            if (this.mag != null)
             {
-                this.mag.transform.parent = transform;
+                this.mag.transform.parent = bone;
                 this.mag.transform.localRotation = Quaternion.identity;
                 this.mag.transform.localPosition = Vector3.zero;
                 this.mag.transform.localScale = Vector3.one;
-                Renderer componentInChildren = this.mag.GetComponentInChildren<Renderer>();
-                if ((Object) componentInChildren != (Object) null && this.magMaterials != null)
-                    componentInChildren.materials = this.magMaterials;
+                Renderer attachmentRenderer = this.mag.GetComponentInChildren<Renderer>();
+                if (attachmentRenderer != null && this.magMaterials != null)
+                    attachmentRenderer.materials = this.magMaterials;
             }
         }
-        if ((Object) this.muzzleFlashFXPrefab != (Object) null)
+        if (this.muzzleFlashFXPrefab != null)
         {
-            Transform transform = this.weapon.transform.Find(this.muzzleFlashBonePath);
-            if ((Object) null == (Object) transform)
+            Transform bone = this.weapon.transform.Find(this.muzzleFlashBonePath);
+            if (bone == null)
                 return false;
-            GameObject gameObject = Object.Instantiate((Object) ((Component) this.muzzleFlashFXPrefab).gameObject) as GameObject;
-            if ((Object) gameObject != (Object) null)
+            GameObject muzzleFlash = Object.Instantiate(this.muzzleFlashFXPrefab.gameObject) as GameObject;
+            if (muzzleFlash != null)
             {
-                gameObject.transform.parent = transform;
-                gameObject.transform.localPosition = Vector3.zero;
+                muzzleFlash.transform.parent = bone;
+                muzzleFlash.transform.localPosition = Vector3.zero;
                 // The muzzle effect emits along its local up, so up is turned to the bone's
                 // forward.
-                gameObject.transform.localRotation = Quaternion.FromToRotation(Vector3.up, Vector3.forward);
-                gameObject.transform.localScale = Vector3.one;
-                this.muzzleFlashFX = gameObject.GetComponent<CombinedFXEmitters>();
+                muzzleFlash.transform.localRotation = Quaternion.FromToRotation(Vector3.up, Vector3.forward);
+                muzzleFlash.transform.localScale = Vector3.one;
+                this.muzzleFlashFX = muzzleFlash.GetComponent<CombinedFXEmitters>();
             }
         }
         return true;
@@ -282,7 +282,7 @@ public class WeaponSMG : uLink.MonoBehaviour
     private bool InitAnimations()
     {
         this.animComp = this.GetComponentInChildren<Animation>();
-        if ((Object) this.animComp == (Object) null)
+        if (this.animComp == null)
             return false;
         this.weaponSwayUp = this.InitAdditiveAnimation(this.clipWeaponSwayUp, this.animComp, true, 0.0f);
         this.weaponSwayDown = this.InitAdditiveAnimation(this.clipWeaponSwayDown, this.animComp, true, 0.0f);
@@ -295,7 +295,7 @@ public class WeaponSMG : uLink.MonoBehaviour
     private AnimationState InitAdditiveAnimation(AnimationClip clip, Animation animComp, bool stopped, float normTime)
     {
         AnimationState animationState = null;
-        if ((Object) clip != (Object) null)
+        if (clip != null)
         {
             animComp.AddClip(clip, clip.name);
             animationState = animComp[clip.name];
@@ -317,10 +317,10 @@ public class WeaponSMG : uLink.MonoBehaviour
 
     private void InitAudioPrefab()
     {
-        if ((Object) this.weaponAudioPrefab == (Object) null)
+        if (this.weaponAudioPrefab == null)
             return;
-        this.weaponAudio = Object.Instantiate((Object) this.weaponAudioPrefab) as WeaponSMGAudio;
-        if (!(bool) ((Object) this.weaponAudio))
+        this.weaponAudio = Object.Instantiate(this.weaponAudioPrefab) as WeaponSMGAudio;
+        if (!this.weaponAudio)
             return;
         this.weaponAudio.SetWeapon(this);
     }
@@ -330,27 +330,27 @@ public class WeaponSMG : uLink.MonoBehaviour
         uLink.NetworkViewID viewID;
         // The spawn data carries the owning marine's view ID. Without it, or with no matching
         // marine, the weapon stays unowned.
-        if (!this.networkView.initialData.TryRead<uLink.NetworkViewID>(out viewID, new object[0]))
+        if (!this.networkView.initialData.TryRead<uLink.NetworkViewID>(out viewID))
             return;
-        Marine marineFromViewId = Marine.GetMarineFromViewID(viewID);
-        if (!(bool) ((Object) marineFromViewId))
+        Marine owner = Marine.GetMarineFromViewID(viewID);
+        if (!owner)
             return;
-        this.SetOwner(marineFromViewId);
+        this.SetOwner(owner);
     }
 
     public void SetOwner(Marine newOwner)
     {
         // The owner can be set only once, to a non-null marine that accepts the weapon through
         // EquipWeapon. Later calls do nothing.
-        if (!((Object) this.marineOwner == (Object) null) || !((Object) newOwner != (Object) null) || !newOwner.EquipWeapon(this))
+        if (this.marineOwner != null || newOwner == null || !newOwner.EquipWeapon(this))
             return;
         this.marineOwner = newOwner;
-        this.SendMessage("EventWeaponEquipped", (object) this, SendMessageOptions.DontRequireReceiver);
+        this.SendMessage("EventWeaponEquipped", this, SendMessageOptions.DontRequireReceiver);
     }
 
     private void Start()
     {
-        this.SendMessage("EventWeaponInitialized", (object) this, SendMessageOptions.DontRequireReceiver);
+        this.SendMessage("EventWeaponInitialized", this, SendMessageOptions.DontRequireReceiver);
     }
 
     public void MarineDied()
@@ -358,8 +358,8 @@ public class WeaponSMG : uLink.MonoBehaviour
         this.EndFire();
         // Sync stops first so network updates do not move the dropped gun.
         this.networkView.stateSynchronization = uLink.NetworkStateSynchronization.Off;
-        SkinnedMeshRenderer componentInChildren = this.GetComponentInChildren<SkinnedMeshRenderer>();
-        if (!((Object) componentInChildren != (Object) null))
+        SkinnedMeshRenderer weaponRenderer = this.GetComponentInChildren<SkinnedMeshRenderer>();
+        if (weaponRenderer == null)
             return;
         // The gun is unparented to become loose debris. It keeps its owner's velocity and is
         // flung forward and right at 3 units per second each on top of it.
@@ -371,7 +371,7 @@ public class WeaponSMG : uLink.MonoBehaviour
         rigidbody.velocity = this.marineOwner.SmoothedVelocity;
         rigidbody.drag = 1f;
         rigidbody.velocity += this.transform.forward * 3f + this.transform.right * 3f;
-        BoxCollider boxCollider = ((Component) componentInChildren).gameObject.AddComponent<BoxCollider>();
+        BoxCollider boxCollider = weaponRenderer.gameObject.AddComponent<BoxCollider>();
         // The box roughly covers the gun body in the renderer's local space.
         boxCollider.size = new Vector3(0.08f, 0.21f, 0.63f);
         boxCollider.center = new Vector3(0.0f, 0.02f, 0.07f);
@@ -381,12 +381,12 @@ public class WeaponSMG : uLink.MonoBehaviour
     {
         if (stream.isWriting)
         {
-            stream.Write<int>(this.ammo, new object[0]);
-            stream.Write<Vector3>(this.impactPosition, new object[0]);
+            stream.Write<int>(this.ammo);
+            stream.Write<Vector3>(this.impactPosition);
         }
         else
         {
-            this.OwnerSetAmmo(stream.Read<int>(new object[0]));
+            this.OwnerSetAmmo(stream.Read<int>());
             this.ClientReceiveImpactPosition(stream);
         }
     }
@@ -394,7 +394,7 @@ public class WeaponSMG : uLink.MonoBehaviour
     private void uLink_OnSerializeNetworkView(uLink.BitStream stream, uLink.NetworkMessageInfo info)
     {
         if (stream.isWriting)
-            stream.Write<Vector3>(this.impactPosition, new object[0]);
+            stream.Write<Vector3>(this.impactPosition);
         else
             this.ClientReceiveImpactPosition(stream);
     }
@@ -425,7 +425,7 @@ public class WeaponSMG : uLink.MonoBehaviour
         {
             // Leftover time is dropped below one interval when firing stops. A stopped trigger can
             // then never bank extra shots for the next burst.
-            while ((double) this.fireAccumulator >= (double) this.fireDuration)
+            while (this.fireAccumulator >= this.fireDuration)
                 this.fireAccumulator -= this.fireDuration;
             // pendingFire still set means no shot was actually fired, so there is no begin-fire
             // sound to end.
@@ -442,7 +442,7 @@ public class WeaponSMG : uLink.MonoBehaviour
 
     private IEnumerator StartReload(float duration)
     {
-        ((Component) this.marineOwner).SendMessage("EventStartReload", (object) duration);
+        this.marineOwner.SendMessage("EventStartReload", duration);
         if (!GameManager.IsDedicatedServer)
             this.SendAudioEvent("EventStartReload");
         float elapsedTime = 0.0f;
@@ -450,11 +450,11 @@ public class WeaponSMG : uLink.MonoBehaviour
         this.weaponReload.weight = 1f;
         // The clip is scrubbed by elapsed time over the duration. The loop runs one frame past the
         // end, so the final frame shows the fully clamped pose.
-        while ((double) elapsedTime <= (double) reloadEndTime)
+        while (elapsedTime <= reloadEndTime)
         {
             this.weaponReload.normalizedTime = Mathf.Clamp01(elapsedTime / duration);
             elapsedTime += Time.deltaTime;
-            yield return (object) 0;
+            yield return 0;
         }
         this.weaponReload.weight = 0.0f;
         this.weaponReload.normalizedTime = 0.0f;
@@ -486,7 +486,7 @@ public class WeaponSMG : uLink.MonoBehaviour
         if (!this.IsLocallyControlled || !this.CanBeginFire())
             return;
         if (GameManager.IsClient)
-            this.networkView.RPC("RPC_ServerStartFire", uLink.RPCMode.Server, new object[0]);
+            this.networkView.RPC("RPC_ServerStartFire", uLink.RPCMode.Server);
         this.BeginFire();
     }
 
@@ -505,7 +505,7 @@ public class WeaponSMG : uLink.MonoBehaviour
         if (!(this.IsLocallyControlled && this.weaponState == WeaponSMG.WeaponState.Firing))
             return;
         if (GameManager.IsClient)
-            this.networkView.RPC("RPC_ServerStopFire", uLink.RPCMode.Server, new object[0]);
+            this.networkView.RPC("RPC_ServerStopFire", uLink.RPCMode.Server);
         this.EndFire();
     }
 
@@ -513,8 +513,8 @@ public class WeaponSMG : uLink.MonoBehaviour
     {
         // The owner is moved to Ignore Raycast so the ray, starting inside its own body, cannot
         // hit it. The old layer is restored before any early return below.
-        int layer = ((Component) this.marineOwner).gameObject.layer;
-        ((Component) this.marineOwner).gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
+        int layer = this.marineOwner.gameObject.layer;
+        this.marineOwner.gameObject.layer = LayerMask.NameToLayer("Ignore Raycast");
         RaycastHit hit;
         HitInfo hitInfo = null;
         if (Physics.Raycast(this.parentTransform.position, shootDir, out hit, this.projRange))
@@ -524,10 +524,10 @@ public class WeaponSMG : uLink.MonoBehaviour
             // is restored, so hit receivers see the owner on its normal layer.
             hitInfo = new HitInfo(hit, shootDir, 0.0f, 0.0f, this.marineOwner.Controller);
         }
-        ((Component) this.marineOwner).gameObject.layer = layer;
+        this.marineOwner.gameObject.layer = layer;
         if (hitInfo == null)
             return;
-        ((Component) hit.collider).SendMessage("EventTakeHitInfo", (object) hitInfo, SendMessageOptions.DontRequireReceiver);
+        hit.collider.SendMessage("EventTakeHitInfo", hitInfo, SendMessageOptions.DontRequireReceiver);
         if (GameManager.IsDedicatedServer)
             return;
         this.SpawnImpactEffects(hit);
@@ -536,17 +536,17 @@ public class WeaponSMG : uLink.MonoBehaviour
     private void SpawnImpactEffects(RaycastHit hit)
     {
         CombinedParticleEmitters particleEmitter = ImpactEffectManager.Instance.GetParticleEmitter(hit.collider.sharedMaterial);
-        if ((bool) ((Object) particleEmitter))
+        if (particleEmitter)
         {
             particleEmitter.transform.position = hit.point;
             particleEmitter.transform.rotation = Quaternion.FromToRotation(Vector3.up, hit.normal);
             particleEmitter.Emit();
         }
         AudioEvent audioEvent = ImpactEffectManager.Instance.GetAudioEvent(hit.collider.sharedMaterial);
-        if (!(bool) ((Object) audioEvent))
+        if (!audioEvent)
             return;
         AudioSource audioSource = audioEvent.Play();
-        if (!(bool) ((Object) audioSource))
+        if (!audioSource)
             return;
         audioSource.transform.position = hit.point;
     }
@@ -596,7 +596,7 @@ public class WeaponSMG : uLink.MonoBehaviour
         if (!this.IsLocallyControlled || !this.CanReload())
             return;
         if (GameManager.IsClient)
-            this.networkView.RPC("RPC_ServerStartReload", uLink.RPCMode.Server, new object[0]);
+            this.networkView.RPC("RPC_ServerStartReload", uLink.RPCMode.Server);
         else if (GameManager.IsAuthoritative)
             this.AuthBeginReload();
     }
@@ -617,7 +617,7 @@ public class WeaponSMG : uLink.MonoBehaviour
             // Catches up on every shot interval that elapsed this frame. At 0.085 s per shot, a
             // 0.2 s frame fires two shots and leaves 0.03 s. The state check stops the loop once
             // EndFire runs on the last round.
-            while (this.weaponState == WeaponSMG.WeaponState.Firing && (double) this.fireAccumulator >= (double) this.fireDuration)
+            while (this.weaponState == WeaponSMG.WeaponState.Firing && this.fireAccumulator >= this.fireDuration)
                 this.FireOneShot();
         }
         else
@@ -632,43 +632,43 @@ public class WeaponSMG : uLink.MonoBehaviour
         float tick = 0.01f;
         this.swayTimeAccumulator += Time.deltaTime;
         Vector2 inputMouse = this.marineOwner.InputMouse;
-        Vector3 vector3 = Vector3.zero;
+        Vector3 lastSway = Vector3.zero;
         // Fixed 0.01 s substeps, as in the kick spring. Mouse input is fed into sway_last each
         // substep, so a long frame applies the same input several times.
-        while ((double) this.swayTimeAccumulator > (double) tick)
+        while (this.swayTimeAccumulator > tick)
         {
             this.swayTimeAccumulator -= tick;
             this.sway_last += new Vector3(inputMouse.x * this.swaySensitivity, inputMouse.y * this.swaySensitivity, 0.0f);
-            vector3 = this.sway;
+            lastSway = this.sway;
             // Damped Verlet step. The next value is (2 - damping)*now - (1 - damping)*last, minus
             // a spring pull of now*tightness*tick². With the defaults of 600 and 0.3 and a 0.01 s
             // tick, the spring term is 0.06*now per tick.
             this.sway = (2f - this.swayDamping) * this.sway - (1f - this.swayDamping) * this.sway_last - this.sway * this.swayTightness * tick * tick;
-            this.sway_last = vector3;
+            this.sway_last = lastSway;
         }
         this.weaponSwayUp.normalizedTime = Mathf.Clamp01(this.sway.y);
         this.weaponSwayDown.normalizedTime = Mathf.Clamp01(-this.sway.y);
         this.weaponSwayLeft.normalizedTime = Mathf.Clamp01(-this.sway.x);
         this.weaponSwayRight.normalizedTime = Mathf.Clamp01(this.sway.x);
         // States with zero time are disabled, so an idle sway adds nothing to the pose.
-        this.weaponSwayUp.enabled = (double) this.weaponSwayUp.normalizedTime != 0.0;
-        this.weaponSwayDown.enabled = (double) this.weaponSwayDown.normalizedTime != 0.0;
-        this.weaponSwayLeft.enabled = (double) this.weaponSwayLeft.normalizedTime != 0.0;
-        this.weaponSwayRight.enabled = (double) this.weaponSwayRight.normalizedTime != 0.0;
+        this.weaponSwayUp.enabled = this.weaponSwayUp.normalizedTime != 0.0f;
+        this.weaponSwayDown.enabled = this.weaponSwayDown.normalizedTime != 0.0f;
+        this.weaponSwayLeft.enabled = this.weaponSwayLeft.normalizedTime != 0.0f;
+        this.weaponSwayRight.enabled = this.weaponSwayRight.normalizedTime != 0.0f;
     }
 
     public void ProcessViewRotation(ref float deltaYaw, ref float deltaPitch)
     {
-        Vector2 vector2;
+        Vector2 recoilDelta;
         // Horizontal recoil is drained at 100 units per second, which clears typical offsets
         // within a frame or two. Vertical recoil returns at recoilInterpSpeed, so it lingers as
         // climb. The delta is added to the view and removed from the offset, so the total applied
         // equals what FireOneShot added.
-        vector2.x = this.recoilOffset.x - Mathf.MoveTowards(this.recoilOffset.x, 0.0f, 100f * Time.deltaTime);
-        vector2.y = this.recoilOffset.y - Mathf.MoveTowards(this.recoilOffset.y, 0.0f, this.recoilInterpSpeed * Time.deltaTime);
-        deltaYaw += vector2.x;
-        deltaPitch += vector2.y;
-        this.recoilOffset -= vector2;
+        recoilDelta.x = this.recoilOffset.x - Mathf.MoveTowards(this.recoilOffset.x, 0.0f, 100f * Time.deltaTime);
+        recoilDelta.y = this.recoilOffset.y - Mathf.MoveTowards(this.recoilOffset.y, 0.0f, this.recoilInterpSpeed * Time.deltaTime);
+        deltaYaw += recoilDelta.x;
+        deltaPitch += recoilDelta.y;
+        this.recoilOffset -= recoilDelta;
     }
 
     private void StartCasings()
@@ -678,16 +678,16 @@ public class WeaponSMG : uLink.MonoBehaviour
 
     private void SpawnCasing()
     {
-        GameObject gameObject = (GameObject) Object.Instantiate((Object) this.casingPrefab, this.casingpoint.position, this.casingpoint.rotation * Quaternion.Euler(0.0f, 180f, 0.0f));
-        Object.Destroy((Object) gameObject, 2f);
-        gameObject.rigidbody.velocity = this.casingpoint.rotation * (this.casingDir + Random.insideUnitSphere * this.casingRand);
+        GameObject casing = (GameObject) Object.Instantiate(this.casingPrefab, this.casingpoint.position, this.casingpoint.rotation * Quaternion.Euler(0.0f, 180f, 0.0f));
+        Object.Destroy(casing, 2f);
+        casing.rigidbody.velocity = this.casingpoint.rotation * (this.casingDir + Random.insideUnitSphere * this.casingRand);
     }
 
     private bool FireOneShot()
     {
         // A shot needs a full interval banked. Proxies on a client skip the ammo check because
         // their ammo is never synced and stays whatever Awake set.
-        if ((double) this.fireAccumulator < (double) this.fireDuration || !this.HasAmmo() && (!GameManager.IsClient || !this.networkView.isProxy))
+        if (this.fireAccumulator < this.fireDuration || !this.HasAmmo() && (!GameManager.IsClient || !this.networkView.isProxy))
             return false;
         if (this.pendingFire)
         {
@@ -701,15 +701,15 @@ public class WeaponSMG : uLink.MonoBehaviour
             this.ProcessInstantFire(this.parentTransform.TransformDirection(Vector3.forward));
         // Effects, kick and the shot sound run at most once per frame, even when several shots are
         // caught up in one Update. Dedicated servers skip them entirely.
-        if (!GameManager.IsDedicatedServer && (double) Time.timeSinceLevelLoad > (double) this.lastFXTime)
+        if (!GameManager.IsDedicatedServer && Time.timeSinceLevelLoad > this.lastFXTime)
         {
             this.lastFXTime = Time.timeSinceLevelLoad;
-            if ((bool) ((Object) this.muzzleFlashFX))
+            if (this.muzzleFlashFX)
                 this.muzzleFlashFX.Emit();
-            Vector3 vector3 = this.kickPerShot;
+            Vector3 kick = this.kickPerShot;
             if (this.IsLocallyControlled && this.isAiming)
-                vector3 *= this.kickAimModifier;
-            this.kickPosLast += vector3;
+                kick *= this.kickAimModifier;
+            this.kickPosLast += kick;
             this.SendAudioEvent("EventFireOneShot");
         }
         if (this.IsLocallyControlled)
@@ -717,10 +717,10 @@ public class WeaponSMG : uLink.MonoBehaviour
             // Yaw kick is a random pick inside recoilHorizontalVariance, biased right by the
             // default -0.4..1.5. Pitch kick is a fixed recoilPerShot. Both are scaled by
             // recoilAimModifier while aiming.
-            Vector2 vector2 = new Vector2(Mathf.Lerp(this.recoilHorizontalVariance.x, this.recoilHorizontalVariance.y, Random.value), this.recoilPerShot);
+            Vector2 recoil = new Vector2(Mathf.Lerp(this.recoilHorizontalVariance.x, this.recoilHorizontalVariance.y, Random.value), this.recoilPerShot);
             if (this.isAiming)
-                vector2 *= this.recoilAimModifier;
-            this.recoilOffset += vector2;
+                recoil *= this.recoilAimModifier;
+            this.recoilOffset += recoil;
         }
         this.fireAccumulator -= this.fireDuration;
         // Only the authoritative side spends ammo. Clients learn the count through the owner
@@ -733,20 +733,20 @@ public class WeaponSMG : uLink.MonoBehaviour
     private void SendAudioEvent(string methodName)
     {
         // Nothing is sent without an audio instance or with an empty method name.
-        if (!((Object) this.weaponAudio != (Object) null) || methodName.Length <= 0)
+        if (this.weaponAudio == null || methodName.Length <= 0)
             return;
-        ((Component) this.weaponAudio).SendMessage(methodName);
+        this.weaponAudio.SendMessage(methodName);
     }
 
     private void ClientReceiveImpactPosition(uLink.BitStream stream)
     {
         if (!GameManager.IsClient)
             return;
-        Vector3 vector3_1 = this.impactPosition;
-        this.impactPosition = stream.Read<Vector3>(new object[0]);
+        Vector3 lastImpactPosition = this.impactPosition;
+        this.impactPosition = stream.Read<Vector3>();
         // Only a change in the received position counts as a new event. A repeated identical
         // impact is ignored, and so is a shot that lands exactly where the last one did.
-        if (!(this.impactPosition != vector3_1))
+        if (this.impactPosition == lastImpactPosition)
             return;
         // A zero position is the stop signal. The local owner ignores it because it already drives
         // its own fire state.
@@ -762,9 +762,9 @@ public class WeaponSMG : uLink.MonoBehaviour
                 this.BeginFire();
             // The linecast spans 0.5 units on either side of the impact, along the line toward the
             // owner. This recovers the surface and normal for the impact effects.
-            Vector3 vector3_2 = (this.marineOwner.transform.position - this.impactPosition).normalized;
+            Vector3 toOwner = (this.marineOwner.transform.position - this.impactPosition).normalized;
             RaycastHit hit;
-            if (!Physics.Linecast(this.impactPosition + vector3_2 * 0.5f, this.impactPosition - vector3_2 * 0.5f, out hit))
+            if (!Physics.Linecast(this.impactPosition + toOwner * 0.5f, this.impactPosition - toOwner * 0.5f, out hit))
                 return;
             this.SpawnImpactEffects(hit);
         }
@@ -774,14 +774,14 @@ public class WeaponSMG : uLink.MonoBehaviour
     {
         if (!this.IsLocallyControlled)
             return;
-        if ((bool) ((Object) this.guiSkin))
+        if (this.guiSkin)
             GUI.skin = this.guiSkin;
         string content = this.ammo.ToString();
         if (this.weaponState == WeaponSMG.WeaponState.Reloading)
             content = "*";
         // A 100x20 label centred horizontally, 30 px above the bottom edge. It shows "*" while
         // reloading.
-        GUI.Label(new Rect((float) Screen.width * 0.5f - 50f, (float) (Screen.height - 30), 100f, 20f), content, "WeaponInfoLabel");
+        GUI.Label(new Rect(Screen.width * 0.5f - 50f, Screen.height - 30, 100f, 20f), content, "WeaponInfoLabel");
     }
 
     private void LateUpdate()
@@ -793,27 +793,27 @@ public class WeaponSMG : uLink.MonoBehaviour
         this.kickDamping = Mathf.Clamp01(this.kickDamping);
         float tick = 0.01f;
         this.kickTimeAccumulator += Time.deltaTime;
-        Vector3 vector3 = Vector3.zero;
+        Vector3 lastKickPos = Vector3.zero;
         // Fixed 0.01 s substeps keep the spring stable and frame-rate independent. A 0.033 s frame
         // runs 3 steps and carries 0.003 s over to the next frame.
-        while ((double) this.kickTimeAccumulator > (double) tick)
+        while (this.kickTimeAccumulator > tick)
         {
             this.kickTimeAccumulator -= tick;
-            vector3 = this.kickPosNow;
+            lastKickPos = this.kickPosNow;
             // Same damped Verlet spring as the sway. With tightness 1000 and damping 0.65 the pull
             // is 0.1*now per tick. Adding kickPerShot to kickPosLast gives the weapon a velocity
             // away from kickPosNow, so it snaps back toward zero.
             this.kickPosNow = (2f - this.kickDamping) * this.kickPosNow - (1f - this.kickDamping) * this.kickPosLast - this.kickPosNow * this.kickTightness * tick * tick;
-            this.kickPosLast = vector3;
+            this.kickPosLast = lastKickPos;
         }
         this.weapon.transform.localPosition = this.kickPosNow;
         if (!this.IsLocallyControlled)
             return;
         // The blend moves at aimTransitionSpeed per second, so a speed of 1 takes 1 s from hip to
         // aim. It is clamped to 0..1 below.
-        if (this.isAiming && (double) this.aimTransitionNormalizedTime <= 1.0)
+        if (this.isAiming && this.aimTransitionNormalizedTime <= 1f)
             this.aimTransitionNormalizedTime += Time.deltaTime * this.aimTransitionSpeed;
-        else if (!Input.GetMouseButton(1) && (double) this.aimTransitionNormalizedTime >= 0.0)
+        else if (!Input.GetMouseButton(1) && this.aimTransitionNormalizedTime >= 0f)
             this.aimTransitionNormalizedTime -= Time.deltaTime * this.aimTransitionSpeed;
         this.aimTransitionNormalizedTime = Mathf.Clamp01(this.aimTransitionNormalizedTime);
         this.transform.localPosition = Vector3.Slerp(this.hipPositionOffset, this.aimPositionOffset, this.aimTransitionNormalizedTime) + new Vector3(this.aimTransitionPositionXAnimation.Evaluate(this.aimTransitionNormalizedTime), this.aimTransitionPositionYAnimation.Evaluate(this.aimTransitionNormalizedTime), 0.0f);
