@@ -687,7 +687,7 @@ public class LightHandler : uLink.MonoBehaviour
             {
                 SetLightState(LightState.kill, true);
             }
-            else if (((float)hitPoints / (float)initialHitPoints) < damageProcentMax)
+            else if (((float)hitPoints / initialHitPoints) < damageProcentMax)
             {
                 SetLightState(LightState.Damaged, true);
             }

@@ -182,7 +182,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		root_BoxCollider = (BoxCollider)tempGameObject.AddComponent<BoxCollider>();
+		root_BoxCollider = tempGameObject.AddComponent<BoxCollider>();
 		collider = root_BoxCollider;
 		// This box is offset upward. Half its height is 0.1608791, so it spans from 0.1197932 −
 		// 0.1608791 = −0.0410859 to 0.2806723 on local Y.
@@ -207,7 +207,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		leftHip_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		leftHip_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = leftHip_CapsuleCollider;
 		// The capsule runs along local Y (direction 1), and center.y is half the height, so it
 		// spans from 0 to 0.44501 above the bone origin, which is where the joint anchor sits. The
@@ -332,7 +332,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		leftKnee_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		leftKnee_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = leftKnee_CapsuleCollider;
 		// The layout matches the hip: 0.2478 is half of 0.4956, and the radius is a quarter of the
 		// height (0.4956 × 0.25 = 0.1239).
@@ -444,7 +444,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		rightHip_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		rightHip_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = rightHip_CapsuleCollider;
 		// The right hip matches the left to within rounding (0.4450125 against 0.44501). It uses
 		// the same half-height centre and a radius of 0.3 × height.
@@ -551,7 +551,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		rightKnee_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		rightKnee_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = rightKnee_CapsuleCollider;
 		// The right knee matches the left within rounding: half-height centre, and a radius of a
 		// quarter of the height (0.4955697 × 0.25 ≈ 0.1238924).
@@ -662,7 +662,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		spineB_BoxCollider = (BoxCollider)tempGameObject.AddComponent<BoxCollider>();
+		spineB_BoxCollider = tempGameObject.AddComponent<BoxCollider>();
 		collider = spineB_BoxCollider;
 		// The box has the same width as the root box (0.3595739) but is about half as tall. Its
 		// centre at 0.09206864 is half of 0.1841374, so it spans from the bone origin upward.
@@ -770,7 +770,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		leftArm_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		leftArm_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = leftArm_CapsuleCollider;
 		// The centre is half the height (0.2669708 / 2 = 0.1334854), and the radius is a quarter
 		// of it (0.0667427).
@@ -882,7 +882,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		leftElbow_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		leftElbow_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = leftElbow_CapsuleCollider;
 		// The forearm capsule is slimmer relative to its length, with a radius of a fifth of the
 		// height (0.4713155 × 0.2 = 0.0942631). The centre is again half the height.
@@ -992,7 +992,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		head_SphereCollider = (SphereCollider)tempGameObject.AddComponent<SphereCollider>();
+		head_SphereCollider = tempGameObject.AddComponent<SphereCollider>();
 		collider = head_SphereCollider;
 		// center.y equals the radius, so the bottom of the sphere touches the bone origin and its
 		// top lies 2 × 0.08989348 = 0.17978696 above it.
@@ -1099,7 +1099,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		rightArm_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		rightArm_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = rightArm_CapsuleCollider;
 		rightArm_CapsuleCollider.height = 0.2669718f;
 		rightArm_CapsuleCollider.center = new Vector3(0, 0.1334859f, 0);
@@ -1204,7 +1204,7 @@ public class RagdollFactoryGenerated
 			Debug.LogWarning("Existing collider " + collider.name + " found of type " + collider.GetType());
 			return null;
 		}
-		rghtElbow_CapsuleCollider = (CapsuleCollider)tempGameObject.AddComponent<CapsuleCollider>();
+		rghtElbow_CapsuleCollider = tempGameObject.AddComponent<CapsuleCollider>();
 		collider = rghtElbow_CapsuleCollider;
 		rghtElbow_CapsuleCollider.height = 0.471245f;
 		rghtElbow_CapsuleCollider.center = new Vector3(0, 0.2356225f, 0);
