@@ -436,9 +436,9 @@ public class Marine : uLink.MonoBehaviour
 	{
 		if (!registeredCustomBitStreamCodecs)
 		{
-			uLink.BitStreamCodec.Add<PlayerInput>(new uLink.BitStreamCodec.Deserializer(PlayerInput.DeSerializePlayerInput), new uLink.BitStreamCodec.Serializer(PlayerInput.SerializePlayerInput));
-			uLink.BitStreamCodec.Add<State>(new uLink.BitStreamCodec.Deserializer(State.DeSerializeState), new uLink.BitStreamCodec.Serializer(State.SerializeState));
-			uLink.BitStreamCodec.Add<Move>(new uLink.BitStreamCodec.Deserializer(Move.DeSerializeMove), new uLink.BitStreamCodec.Serializer(Move.SerializeMove));
+			uLink.BitStreamCodec.Add<PlayerInput>(PlayerInput.DeSerializePlayerInput, PlayerInput.SerializePlayerInput);
+			uLink.BitStreamCodec.Add<State>(State.DeSerializeState, State.SerializeState);
+			uLink.BitStreamCodec.Add<Move>(Move.DeSerializeMove, Move.SerializeMove);
 			
 			registeredCustomBitStreamCodecs = true;
 		}
@@ -904,10 +904,10 @@ public class Marine : uLink.MonoBehaviour
 		if (SetRelevancy(relevant))
 		{
 			// turn rendering on/off
-			Renderer[] nets = GetComponentsInChildren<Renderer>(true);
-			foreach ( Renderer net in nets )
+			Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+			foreach ( Renderer childRenderer in renderers )
 			{
-				net.enabled = relevant;
+				childRenderer.enabled = relevant;
 			}
 		}
 	}
