@@ -664,9 +664,9 @@ public partial class GameUI : MonoBehaviour
 				{
 					// Holds the previous selection so a state change happens only on a click, not
 					// on every repaint.
-					int dummy = selectedTopBarIndex;
+					int oldTopBarIndex = selectedTopBarIndex;
 					selectedTopBarIndex = GUILayout.Toolbar(selectedTopBarIndex, topBarNames, "MenuTopBarButton");
-					if (selectedTopBarIndex != dummy)
+					if (selectedTopBarIndex != oldTopBarIndex)
 					{
 						if (selectedTopBarIndex == 0)
 						{
@@ -871,11 +871,10 @@ public partial class GameUI : MonoBehaviour
 			//Calculate how may rows are needed (two missions per row)
 			int numRows = (playgroundMissions.Length + 1) / 2;
 
-			int i;
 			if(numRows >= 1)
 				GUILayout.Space(5f);
 			
-			for (i = 0; i < numRows; ++i)
+			for (int i = 0; i < numRows; ++i)
 			{
 				GUILayout.BeginHorizontal();
 				
@@ -1022,8 +1021,7 @@ public partial class GameUI : MonoBehaviour
 				resString += " @ " + resolution.refreshRate.ToString() + "hz";
 			
 			GUILayout.Label(resString);
-			String buttonLabel;
-			buttonLabel = "Apply";
+			String buttonLabel = "Apply";
 			// Apply is offered when windowed or when the chosen mode differs from the current one;
 			// otherwise it is drawn inactive.
 			if (!Screen.fullScreen || !resolution.Equals(Screen.currentResolution))
@@ -1059,22 +1057,22 @@ public partial class GameUI : MonoBehaviour
 		GUILayout.BeginHorizontal("SettingsSubContainer");
 		if (QualitySettings.names.Length > 0)
 		{
-			int dummy, oldQuality = Convert.ToInt32(QualitySettings.GetQualityLevel());
-			dummy = oldQuality;
+			int oldQuality = QualitySettings.GetQualityLevel();
+			int newQuality = oldQuality;
 			if (GUILayout.Button("<", "SequenceButton"))
 			{
 				// Quality levels stay within 0 to the number of named levels minus one.
-				if(dummy-1 >= 0)
-					dummy--;
+				if(newQuality-1 >= 0)
+					newQuality--;
 			}
 			if (GUILayout.Button(">", "SequenceButton"))
 			{
-				if(dummy+1 < QualitySettings.names.Length)
-					dummy++;
+				if(newQuality+1 < QualitySettings.names.Length)
+					newQuality++;
 			}
-			if(oldQuality != dummy)
+			if(oldQuality != newQuality)
 			{
-				QualitySettings.SetQualityLevel(dummy);
+				QualitySettings.SetQualityLevel(newQuality);
 				RefreshShaderLOD();
 			}
 			// Reads the level back so the label shows what Unity actually applied.
@@ -1096,8 +1094,7 @@ public partial class GameUI : MonoBehaviour
 		GUILayout.BeginVertical("SettingsContainer");
 		GUILayout.Label("Mouse Sensitivity:", "SettingsSubHeaderLabel");
 		GUILayout.BeginHorizontal("SettingsSubContainer");
-		Vector2 guiMouseSensitivity;
-		guiMouseSensitivity = UserManager.MouseSensitivity;
+		Vector2 guiMouseSensitivity = UserManager.MouseSensitivity;
 		Vector2 oldGuiMouseSensitivity = guiMouseSensitivity;
 		GUILayout.BeginVertical();
 		// Both axes are kept between 1 and 10.
@@ -1122,9 +1119,7 @@ public partial class GameUI : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.BeginHorizontal();
 
-		bool oldInvert;
-		oldInvert = UserManager.InvertMouse;
-		UserManager.InvertMouse = GUILayout.Toggle(oldInvert, "Invert Mouse (Y-axis)");
+		UserManager.InvertMouse = GUILayout.Toggle(UserManager.InvertMouse, "Invert Mouse (Y-axis)");
 
 		GUILayout.EndHorizontal();
 		

@@ -135,8 +135,7 @@ public class MarineRendering : uLink.MonoBehaviour
 						mainCameraGO.SetActive(false);
 					}
 
-					Helmet helmet = null;
-					helmet = camGO.GetComponent<Helmet>();
+					Helmet helmet = camGO.GetComponent<Helmet>();
 					if (helmet) {
 						helmet.EventMarineInitialized(newMarine);
 					}

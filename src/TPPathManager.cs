@@ -162,9 +162,8 @@ public class TPPathManager : MonoBehaviour
 				indexCounter+=1;
 				if(currentChildNode!=null)
 				{
-					TPNode currentChildNodeComponent = currentChildNode;
 					//if the current node is walkable
-					if(currentChildNodeComponent.isWalkable)
+					if(currentChildNode.isWalkable)
 					{
 						//if the current node isn't in the closed nodes list 
 						if(!ClosedNodes.ContainsValue(currentChildNode))
@@ -177,13 +176,13 @@ public class TPPathManager : MonoBehaviour
 								// visited, so no two open entries share a key.
 								ListNodes.Add(indexCounter.ToString(),currentChildNode);
 							//also calculate the cost to that node (using the next nodes G - like how far the node before it has traveled, and the thisNode.movementCost)
-								currentChildNodeComponent.G = currentNodeComponent.G+currentNodeComponent.children[currentChildNode];
+								currentChildNode.G = currentNodeComponent.G+currentNodeComponent.children[currentChildNode];
 							//the cost from that node to the ending node
-								currentChildNodeComponent.H = EuclideanHeuristic(currentChildNode,endNode);
+								currentChildNode.H = EuclideanHeuristic(currentChildNode,endNode);
 							//add the total cost for going thru that node
-								currentChildNodeComponent.F = currentChildNodeComponent.G + currentChildNodeComponent.H;
+								currentChildNode.F = currentChildNode.G + currentChildNode.H;
 							//set the node to come from the lowest values currentNode
-								currentChildNodeComponent.parent = currentNode.transform;
+								currentChildNode.parent = currentNode.transform;
 							}
 
 							//if the current node IS in the ListNodes
@@ -193,13 +192,13 @@ public class TPPathManager : MonoBehaviour
 								//if it is then the new score needs to be calculated
 								//the cost to get to the de closed node
 								float G = currentNodeComponent.G + currentNodeComponent.children[currentChildNode];
-								if(G < currentChildNodeComponent.G)
+								if(G < currentChildNode.G)
 								{
 							
-									currentChildNodeComponent.parent = currentNode.transform;								
+									currentChildNode.parent = currentNode.transform;								
 							
-									currentChildNodeComponent.G = currentNodeComponent.G+currentNodeComponent.children[currentChildNode];
-									currentChildNodeComponent.F = currentChildNodeComponent.G + currentChildNodeComponent.H;
+									currentChildNode.G = currentNodeComponent.G+currentNodeComponent.children[currentChildNode];
+									currentChildNode.F = currentChildNode.G + currentChildNode.H;
 								}
 							}
 						}
