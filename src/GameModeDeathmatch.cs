@@ -172,9 +172,8 @@ public class GameModeDeathmatch : GameMode {
   protected virtual void OnGameUI_ShowNames() {
     GUILayout.BeginArea(new Rect(Screen.width - 200f, 0f, 200f, 200f), string.Empty, "ScoreboardBox");
 
-    // Despite its name, this flag is false until the first drawn row, and that row gets the "Top"
-    // styles.
-    bool isFirst = false;
+    // False until the first drawn row, and that row gets the "Top" styles.
+    bool topRowDrawn = false;
     for (int i = 0; i < controllerKills.Count; ++i) {
       MarineController controller = controllerKills[i];
 
@@ -186,10 +185,10 @@ public class GameModeDeathmatch : GameMode {
       GUILayout.BeginHorizontal();
       string nameLabelStyle = "ScoreboardNameLabel";
       string scoreLabelStyle = "ScoreboardScoreLabel";
-      if (!isFirst) {
+      if (!topRowDrawn) {
         nameLabelStyle = "ScoreboardTopNameLabel";
         scoreLabelStyle = "ScoreboardTopScoreLabel";
-        isFirst = true;
+        topRowDrawn = true;
       }
       GUILayout.Label(controller.PlayerName, nameLabelStyle, GUILayout.Width(140));
       GUILayout.Label(controller.Kills.ToString(), scoreLabelStyle);

@@ -131,7 +131,7 @@ public class GameModeTeamDeathmatch : GameModeDeathmatch {
   protected override void OnGameUI_ShowNames() {
     GUILayout.BeginArea(new Rect(Screen.width - 200f, 0f, 200f, 200f), string.Empty, "ScoreboardBox");
 
-    for (int i = 0; i < 2; ++i) {
+    for (int i = 0; i < teams.Length; ++i) {
       Color oldColor = GUI.backgroundColor;
       GUI.backgroundColor = i == 0 ? teamColor0 : teamColor1;
 

@@ -138,7 +138,7 @@
 								coming.Add(counterSelf.ToString(), child);
 							
 								// count indexes childrenDistance in step with childList.
-								float G = currentnode.G + currentnode.childrenDistance[count];;
+								float G = currentnode.G + currentnode.childrenDistance[count];
 								cNode.G = G;
 							
 								float H = EuclideanHeuristic(child, endNode);
@@ -154,8 +154,8 @@
 							// if the movement costs are smaller, then the child nodes get the new parent and some values are recalculated.
 							if(coming.ContainsValue(child))
 							{
-								float Z = currentnode.G + currentnode.childrenDistance[count];
-								if(Z < cNode.G)
+								float newG = currentnode.G + currentnode.childrenDistance[count];
+								if(newG < cNode.G)
 								{
 									// if the movement-costs, which result from the normal path are higher,
 									// than the new and cheaper path, the value will be changed.

@@ -77,9 +77,9 @@ public class WeaponLight : uLink.MonoBehaviour {
 		        	flashLightGO.transform.localPosition = flashlightPrefabOffset;	
 					flashLightGO.transform.localRotation = Quaternion.identity;
 		        	
-		        	Transform bounceLightTransformTemp = flashLightGO.transform.Find("BounceLight");
-		        	if(bounceLightTransformTemp) {
-		        		flashBounceLightGO = bounceLightTransformTemp.gameObject;
+		        	Transform bounceLightTransform = flashLightGO.transform.Find("BounceLight");
+		        	if(bounceLightTransform) {
+		        		flashBounceLightGO = bounceLightTransform.gameObject;
 			        	// The bounce light is moved under the hit marker, away from the
 			        	// flashlight, so it lights the surface that was hit.
 			        	flashBounceLightGO.transform.parent = lightHitPosition.transform;
@@ -137,12 +137,12 @@ public class WeaponLight : uLink.MonoBehaviour {
 	private void OwnerToggleFlashLight()
 	{
 		if(weaponSMG && weaponSMG.IsLocallyControlled) {
-			bool temp = !isFlashLightOn;
-			SetFlashLightEnabled(temp);			
+			bool enable = !isFlashLightOn;
+			SetFlashLightEnabled(enable);			
 			// The owner changes its own state first and then tells the server, which relays the
 			// change to the proxies.
 			if(GameManager.IsClient) {
-				networkView.RPC<bool>("RPC_ServerSetFlashLightEnabled", uLink.RPCMode.Server, temp);
+				networkView.RPC<bool>("RPC_ServerSetFlashLightEnabled", uLink.RPCMode.Server, enable);
 			}
 		}
 	}
@@ -169,10 +169,10 @@ public class WeaponLight : uLink.MonoBehaviour {
 	private void OwnerToggleLaser()
 	{
 		if(weaponSMG && weaponSMG.IsLocallyControlled) {
-			bool temp = !isLaserOn;
-			SetLaserEnabled(temp);			
+			bool enable = !isLaserOn;
+			SetLaserEnabled(enable);			
 			if(GameManager.IsClient) {
-				networkView.RPC<bool>("RPC_ServerSetLaserEnabled", uLink.RPCMode.Server, temp);
+				networkView.RPC<bool>("RPC_ServerSetLaserEnabled", uLink.RPCMode.Server, enable);
 			}
 		}
 	}
