@@ -51,7 +51,6 @@ namespace Tests
 			return reader;
 		}
 
-		// Job 30
 		[Fact]
 		public void PlayerAccountCommitsItsRankAndReadsItBack()
 		{
@@ -65,7 +64,6 @@ namespace Tests
 			}
 		}
 
-		// Job 31
 		[Fact]
 		public void PlayerAndMarineMovesRoundTripThroughTheBitStream()
 		{
@@ -102,7 +100,6 @@ namespace Tests
 			}
 		}
 
-		// Job 32
 		[Fact]
 		public void MarineReplaysServerCorrectionsAndSmoothsProxies()
 		{
@@ -175,7 +172,6 @@ namespace Tests
 			}
 		}
 
-		// Job 33
 		[Fact]
 		public void UtilsLogsCarryTheTimeStamp()
 		{
@@ -198,7 +194,6 @@ namespace Tests
 			}
 		}
 
-		// Job 34
 		[Fact]
 		public void UserManagerSavesSettingsAndClampsAndMutesAudio()
 		{
@@ -239,8 +234,8 @@ namespace Tests
 		/// <summary>A record of another shape, stored where a player account is expected.</summary>
 		class OtherRecord { }
 
-		// Rules: Jboy fails on a property of another name (job 30); BitStream's TryRead at the end of the
-		// data fails and leaves the stream where it was (job 31: MarineController's initial data)
+		// Rules: Jboy fails on a property of another name; BitStream's TryRead at the end of the
+		// data fails and leaves the stream where it was (MarineController's initial data)
 		[Fact]
 		public void ReadingAnotherShapeFailsAndTryReadAtTheEndLeavesTheStream()
 		{

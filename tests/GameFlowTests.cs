@@ -47,7 +47,6 @@ namespace Tests
 
 	public class GameFlowTests
 	{
-		// Job 18
 		[Fact]
 		public void ServerBrowserJoinsTheNearestHostAsAClient()
 		{
@@ -78,7 +77,6 @@ namespace Tests
 			}
 		}
 
-		// Job 19
 		[Fact]
 		public void DeathmatchChatNamesRoundAndConnectionLost()
 		{
@@ -106,7 +104,6 @@ namespace Tests
 			}
 		}
 
-		// Job 19
 		[Fact]
 		public void TeamModeSwitchTeamFinalScoresAndExitWithoutABox()
 		{
@@ -129,7 +126,7 @@ namespace Tests
 			}
 		}
 
-		// Job 19, mend 4: chat after Exit to Main Menu and a second game.
+		// Chat after Exit to Main Menu and a second game.
 		[Fact]
 		public void ChatWorksInASecondMultiplayerGame()
 		{
@@ -143,7 +140,6 @@ namespace Tests
 			}
 		}
 
-		// Job 35
 		[Fact]
 		public void WithoutSteamMultiplayerIsDisabled()
 		{
@@ -167,7 +163,6 @@ namespace Tests
 			}
 		}
 
-		// Job 36
 		[Fact]
 		public void OneManagerOfEachAcrossLevelsAndTheCursorLocksInGame()
 		{
@@ -192,9 +187,9 @@ namespace Tests
 			}
 		}
 
-		// ---- the rules the jobs rest on ----
+		// ---- the rules these flows rest on ----
 
-		// Rule (jobs 7, 18, 19): GameManager.Disconnect's results.
+		// GameManager.Disconnect's results.
 		[Fact]
 		public void DisconnectResults()
 		{
@@ -222,7 +217,7 @@ namespace Tests
 			}
 		}
 
-		// Rule (job 8): spawn refusal.
+		// Spawn refusal.
 		[Fact]
 		public void SpawnIsRefusedWhileAliveWhileNotPlayingAndWithoutAMatchingPoint()
 		{
@@ -252,7 +247,7 @@ namespace Tests
 			}
 		}
 
-		// Rule (jobs 14, 19): kill crediting.
+		// Kill crediting.
 		[Fact]
 		public void KillsAreCreditedToTheKillerButNotForASelfKill()
 		{
@@ -270,7 +265,7 @@ namespace Tests
 			}
 		}
 
-		// Rule (job 19): ControllersSortedByKills through the table GameModeDeathmatch keeps.
+		// ControllersSortedByKills through the table GameModeDeathmatch keeps.
 		[Fact]
 		public void ScoreboardListsMostKillsFirstAfterKillsChange()
 		{
@@ -290,7 +285,7 @@ namespace Tests
 			}
 		}
 
-		// Rule (jobs 7, 18): the game state's flow and its events.
+		// The game state's flow and its events.
 		[Fact]
 		public void StateChangesRaiseBeforeThenChangedThroughAGame()
 		{

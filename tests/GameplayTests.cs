@@ -8,8 +8,8 @@ using Object = UnityEngine.Object;
 namespace Tests
 {
 	/// <summary>
-	/// The Playground mission of the `menu` scene, entered as a person does (jobs 8-17 and 20), and
-	/// the rules of the gameplay classes those jobs rest on.
+	/// The Playground mission of the `menu` scene, entered as a person does, and
+	/// the rules of the gameplay classes it rests on.
 	/// </summary>
 	public class GameplayTests : IDisposable
 	{
@@ -63,7 +63,6 @@ namespace Tests
 			Assert.True((expected - actual).magnitude <= tolerance, "expected " + expected + ", was " + actual);
 		}
 
-		// Job 8
 		[Fact]
 		public void SpaceSpawnsAMarineWithItsWeaponAtARespawnPointInFirstPerson()
 		{
@@ -98,7 +97,6 @@ namespace Tests
 			}
 		}
 
-		// Job 9
 		[Fact]
 		public void KeysAndMouseMoveAndTurnTheMarineWithSensitivityAndInvert()
 		{
@@ -129,7 +127,6 @@ namespace Tests
 			}
 		}
 
-		// Job 10
 		[Fact]
 		public void HoldingFireShootsEvery85MillisecondsUntilTheMagazineIsEmpty()
 		{
@@ -166,7 +163,6 @@ namespace Tests
 			}
 		}
 
-		// Job 11
 		[Fact]
 		public void ReloadShowsAStarFor2Point2SecondsThenAFullMagazine()
 		{
@@ -189,7 +185,6 @@ namespace Tests
 			}
 		}
 
-		// Job 12
 		[Fact]
 		public void FTogglesTheFlashlightGTheLaserWhichHidesWhileAiming()
 		{
@@ -212,7 +207,6 @@ namespace Tests
 			}
 		}
 
-		// Job 13
 		[Fact]
 		public void HOpensAndClosesTheVisor()
 		{
@@ -227,7 +221,6 @@ namespace Tests
 			}
 		}
 
-		// Job 14
 		[Fact]
 		public void AMarineHitThreeTimesDiesAsARagdollAndDropsItsWeapon()
 		{
@@ -285,7 +278,6 @@ namespace Tests
 			}
 		}
 
-		// Job 15
 		[Fact]
 		public void ShotsMakeTheLampFlickerThenDamagedThenKillIt()
 		{
@@ -322,7 +314,6 @@ namespace Tests
 			}
 		}
 
-		// Job 16
 		[Fact]
 		public void AHitDummyFallsAsARagdollAndStandsAgainAfterItsRespawnTime()
 		{
@@ -344,7 +335,6 @@ namespace Tests
 			}
 		}
 
-		// Job 17
 		[Fact]
 		public void WalkingIntoTheShelterTurnsRainOffAndOutTurnsItOn()
 		{
@@ -356,7 +346,6 @@ namespace Tests
 			}
 		}
 
-		// Job 20
 		[Fact]
 		public void ConsoleShowsNewestFirstKeepsAThousandF12HidesItAndWatchVarsShow()
 		{
@@ -383,7 +372,7 @@ namespace Tests
 			}
 		}
 
-		// Rule of MarineCharacterMotor (job 9 moves on the ground): in the air gravity pulls down to
+		// Rule of MarineCharacterMotor (walking moves on the ground): in the air gravity pulls down to
 		// -maxFallSpeed while the air acceleration turns toward the input, then it lands on the floor.
 		[Fact]
 		public void MotorFallsAtMostAtMaxFallSpeedAndLandsOnTheFloor()
@@ -427,7 +416,7 @@ namespace Tests
 			Assert.Throws<ArgumentOutOfRangeException>(() => buffer.Get(3));
 		}
 
-		// Rules of the impact effects (job 10; job 16 hits a collider with no material): a material
+		// Rules of the impact effects (the dummy is a collider with no material): a material
 		// missing from the table gets the default effect, and an AudioEvent without clips plays nothing.
 		[Fact]
 		public void UnknownMaterialsGetTheDefaultImpactAndAnAudioEventWithoutClipsPlaysNothing()
@@ -451,7 +440,7 @@ namespace Tests
 			}
 		}
 
-		// Rule of ToggleLightDistance (the lamp of job 15): its light is on near the main camera, off far.
+		// Rule of ToggleLightDistance (the playground lamp): its light is on near the main camera, off far.
 		[Fact]
 		public void TheLampLightShinesOnlyNearTheMainCamera()
 		{

@@ -5,7 +5,7 @@ namespace Tests
 {
 	public class LobbyTests
 	{
-		// Job 21 (mend 1: the lobby's address is a setting the example points at 127.0.0.1)
+		// The lobby's address is a setting the example points at 127.0.0.1.
 		[Fact]
 		public void ClientConnectsLogsInAndOutAndAWrongPasswordFails()
 		{
@@ -30,7 +30,7 @@ namespace Tests
 			}
 		}
 
-		// Rule (job 21): a failed connect leaves nothing subscribed, so the next try reports once
+		// A failed connect leaves nothing subscribed, so the next try reports once
 		[Fact]
 		public void EachFailedLobbyConnectIsReportedOnce()
 		{
@@ -42,7 +42,7 @@ namespace Tests
 			}
 		}
 
-		// Job 21, harmless mistake: no answer, the login times out after 20 s
+		// No answer: the login times out after 20 s
 		[Fact]
 		public void UnansweredLoginTimesOutAfterTwentySeconds()
 		{
@@ -56,7 +56,6 @@ namespace Tests
 			}
 		}
 
-		// Job 22
 		[Fact]
 		public void LoggedInJoinsAListedServerAndLosingTheLobbyClosesIt()
 		{
@@ -79,7 +78,7 @@ namespace Tests
 			}
 		}
 
-		// Rule (job 21): the 20 s login timer is not cancelled, so a reply must make it do nothing
+		// The 20 s login timer is not cancelled, so a reply must make it do nothing
 		[Fact]
 		public void LoginTimeoutDoesNothingOnceAReplyCame()
 		{

@@ -9,7 +9,6 @@ namespace Tests
 {
 	public class MenuTests
 	{
-		// Job 1
 		[Fact]
 		public void IntroShowsPressSpaceThenEscapeLeadsToEnterName()
 		{
@@ -21,7 +20,6 @@ namespace Tests
 			}
 		}
 
-		// Job 1
 		[Fact]
 		public void SpaceLeadsOnOnlyOnceThePromptFadesIn()
 		{
@@ -33,7 +31,6 @@ namespace Tests
 			}
 		}
 
-		// Job 2
 		[Fact]
 		public void EnterNameRefusesShortNamesAndSavesAValidOne()
 		{
@@ -58,7 +55,7 @@ namespace Tests
 			}
 		}
 
-		// Job 2: the field holds the Steam persona, else the saved name (kept after a restart), else GuestNN.
+		// The field holds the Steam persona, else the saved name (kept after a restart), else GuestNN.
 		[Fact]
 		public void EnterNameAfterARestart()
 		{
@@ -92,7 +89,6 @@ namespace Tests
 			}
 		}
 
-		// Job 3
 		[Fact]
 		public void MissionsAndTopBarWithEscapeBackALevel()
 		{
@@ -115,7 +111,6 @@ namespace Tests
 			}
 		}
 
-		// Job 4
 		[Fact]
 		public void SettingsResolutionFpsMouseAndSmoothing()
 		{
@@ -127,7 +122,7 @@ namespace Tests
 				using (var s = new Session("menu")) {
 					Flow.ToMissions(s);
 					s.Do("click SETTINGS");
-					// The window's desktop mode is the list's last entry: > stays there (mend 6).
+					// The window's desktop mode is the list's last entry: > stays there.
 					Assert.True(s.Shows("\"1920 x 1080 @ 60hz\""));
 					s.Do("click >");
 					Assert.True(s.Shows("\"1920 x 1080 @ 60hz\""));
@@ -173,7 +168,6 @@ namespace Tests
 			}
 		}
 
-		// Job 5
 		[Fact]
 		public void QuitThenConfirmQuits()
 		{
@@ -187,7 +181,6 @@ namespace Tests
 			}
 		}
 
-		// Job 6
 		[Fact]
 		public void SocialButtonsOpenTheirPageInTheSteamOverlay()
 		{
@@ -201,7 +194,6 @@ namespace Tests
 			}
 		}
 
-		// Job 7
 		[Fact]
 		public void PlaygroundMissionInGameAndBackToTheMissions()
 		{

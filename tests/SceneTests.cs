@@ -11,7 +11,7 @@ namespace Tests
 			return Object.FindObjectsOfType(typeof(AudioSource)).Count(o => o.name == name);
 		}
 
-		// Job 24 (mend 3: each path by key, index 0 the end node)
+		// Each path is filled by key, index 0 the end node.
 		[Fact]
 		public void KSoundPlaysAtTheNodesNextToTheCharacterOrAtItself()
 		{
@@ -46,7 +46,6 @@ namespace Tests
 			}
 		}
 
-		// Job 25
 		[Fact]
 		public void TPSoundPlaysOccludedHereThenCopiesAtTheDoorEachDestroyedWhenItsClipEnds()
 		{
@@ -82,7 +81,6 @@ namespace Tests
 			}
 		}
 
-		// Job 26
 		[Fact]
 		public void DisplacementGhostMovesNextToTheListenerAndStopsInTheSourceRoom()
 		{
@@ -131,7 +129,7 @@ namespace Tests
 			return nodes;
 		}
 
-		// Rule (jobs 24-26): each path search moves a queued node to a cheaper route found later
+		// Each path search moves a queued node to a cheaper route found later
 		[Fact]
 		public void PathSearchesTakeTheCheaperRouteToAQueuedNode()
 		{
@@ -155,7 +153,7 @@ namespace Tests
 			}
 		}
 
-		// Job 27 (mend 7: the group shown after skipping the empty one is deactivated next time)
+		// The group shown after skipping the empty one is deactivated next time.
 		[Fact]
 		public void CycleShowsTheNextGroupWithObjectsAndTurnsOffWithNone()
 		{
@@ -189,7 +187,6 @@ namespace Tests
 			}
 		}
 
-		// Job 28
 		[Fact]
 		public void WatermarkShowsTitleHintsAndLogosAndQQuitsThroughThePage()
 		{
@@ -211,7 +208,6 @@ namespace Tests
 			}
 		}
 
-		// Job 29
 		[Fact]
 		public void LeaksCountsObjectsByTypeMostNumerousFirst()
 		{
